@@ -1,0 +1,76 @@
+using System.ComponentModel.Composition;
+using System.Windows.Media;
+using Caliburn.Micro;
+using Unmined.Core.GameRegistry.Blocks;
+using Unmined.Core.Instance;
+using Unmined.Core.Metapacks;
+
+namespace Unmined.WpfApp.Screens.Metapacks
+{
+    public sealed class BlockInfoViewModel : Screen
+    {
+        private ImageSource _blockImage;
+        private IMetapackBlock _blockInfo;
+
+        public BlockInfoViewModel()
+        {
+            if (Execute.InDesignMode)
+            {
+                BlockInfo = new DesignTimeBlockInfo
+                {
+                    BlockType = BlockType.Block,
+                    DisplayName = "Test block",
+                    IsNonCovering = false,
+                    BlockId = "unmined.testblock",
+                    Tags = new[] {"#one", "#terrain.two"},
+                    RenderClass = "Simple",
+                };
+            }
+        }
+
+        public string BlockId
+        {
+            get
+            {
+                if (Execute.InDesignMode)
+                {
+                    return "42";
+                }
+                if (BlockIdResolver == null)
+                    return null;
+                int id;
+                byte? data;
+                return !BlockIdResolver.GetBlockNumber(BlockInfo.BlockId, out id, out data)
+                               ? null
+                               : id.ToString();
+            }
+        }
+
+        public IBlockInfoDictionary BlockIdResolver { get; set; }
+
+        public ImageSource BlockImage
+        {
+            get { return _blockImage; }
+            private set
+            {
+                if (Equals(value, _blockImage)) return;
+                _blockImage = value;
+                NotifyOfPropertyChange(() => BlockImage);
+            }
+        }
+
+        public IMetapackBlock BlockInfo
+        {
+            get { return _blockInfo; }
+            set
+            {
+                if (Equals(value, _blockInfo)) return;
+                _blockInfo = value;
+                NotifyOfPropertyChange(() => BlockInfo);
+            }
+        }
+
+        [Import]
+        public UnminedInstance UnminedInstance { get; set; }
+    }
+}

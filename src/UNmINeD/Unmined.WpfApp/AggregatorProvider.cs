@@ -1,0 +1,9 @@
+using Caliburn.Micro;
+
+namespace Unmined.WpfApp
+{
+    internal static class AggregatorProvider
+    {
+        public static EventAggregator Aggregator = new EventAggregator();
+    }
+}

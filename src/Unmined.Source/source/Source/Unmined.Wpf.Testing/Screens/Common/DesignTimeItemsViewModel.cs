@@ -1,0 +1,6 @@
+namespace Unmined.WpfApp.Screens.Common
+{
+    public class DesignTimeItemsViewModel : ItemsViewModel<int>
+    {
+    }
+}

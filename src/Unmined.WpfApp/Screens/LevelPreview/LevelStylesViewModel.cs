@@ -1,0 +1,12 @@
+using Caliburn.Micro;
+
+namespace Unmined.WpfApp.Screens.LevelPreview
+{
+    public class LevelStylesViewModel : Screen
+    {
+        public LevelStylesViewModel()
+        {
+
+        }
+    }
+}

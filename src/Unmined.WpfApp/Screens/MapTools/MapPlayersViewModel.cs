@@ -1,0 +1,9 @@
+using Caliburn.Micro;
+using Unmined.WpfApp.Styles;
+
+namespace Unmined.WpfApp.Screens.MapTools
+{
+    public class MapPlayersViewModel : Screen
+    {
+    }
+}

@@ -1,0 +1,10 @@
+using System;
+
+namespace Unmined.WpfApp.Screens.Settings
+{
+	public class SettingsItem
+	{
+		public string DisplayName { get; set; }
+		public Type ViewModelClass { get; set; }
+	}
+}

@@ -1,0 +1,6 @@
+namespace Unmined.WpfApp.Views.Common
+{
+    public class DesignTimeItemsViewModel : ItemsViewModel<int>
+    {
+    }
+}

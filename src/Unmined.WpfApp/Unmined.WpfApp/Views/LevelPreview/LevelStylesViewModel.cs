@@ -1,0 +1,8 @@
+using Caliburn.Micro;
+
+namespace Unmined.WpfApp.Views.LevelPreview
+{
+    public class LevelStylesViewModel : Screen
+    {
+    }
+}

@@ -1,0 +1,191 @@
+using System.ComponentModel;
+using System.Linq;
+using System.Windows.Data;
+using Caliburn.Micro;
+
+namespace Unmined.WpfApp.Views.Browser.BrowserItems
+{
+    public abstract class BrowserItem : PropertyChangedBase
+    {
+        public string DisplayName
+        {
+            get { return GetDisplayName(); }
+        }
+
+        public abstract string GetDisplayName();
+
+        public virtual Screen GetViewModel()
+        {
+            return null;
+        }
+    }
+
+    public class FileBrowserItem : BrowserItem
+    {
+        private readonly string _fullPathName;
+        private readonly string _name;
+
+        protected FileBrowserItem(string fullPathName)
+        {
+            _fullPathName = fullPathName;
+            try
+            {
+                _name = System.IO.Path.GetFileName(FullPathName);
+            }
+            catch (System.Exception)
+            {
+                _name = fullPathName;
+            }
+        }
+
+        public string FullPathName
+        {
+            get { return _fullPathName; }
+        }
+
+        public string Name
+        {
+            get { return _name; }
+        }
+
+        public override string GetDisplayName()
+        {
+            return Name;
+        }
+    }
+
+    public class FolderBrowserItem : FileBrowserItem
+    {
+        private bool _isExpanded;
+
+        public FolderBrowserItem(string fullPathName)
+            : base(fullPathName)
+        {
+        }
+
+        public bool IsExpanded
+        {
+            get { return _isExpanded; }
+            set
+            {
+                if (value.Equals(_isExpanded)) return;
+                _isExpanded = value;
+                NotifyOfPropertyChange(() => IsExpanded);
+            }
+        }
+
+        public CompositeCollection Items
+        {
+            get { return GetItems(); }
+        }
+
+        protected virtual CompositeCollection GetItems()
+        {
+            var items = new CompositeCollection();
+
+            if (!System.IO.Directory.Exists(FullPathName))
+                return items;
+
+            if (System.IO.Directory.Exists(FullPathName + "\\Minecraft\\saves"))
+                foreach (string path in System.IO.Directory.EnumerateDirectories(FullPathName + "\\Minecraft\\saves"))
+                {
+                    if (System.IO.File.Exists(System.IO.Path.Combine(path, "level.dat")))
+                    {
+                        items.Add(new MinecraftLevelBrowserItem(path));
+                    }
+                }
+
+            foreach (string path in System.IO.Directory.EnumerateDirectories(FullPathName))
+            {
+                if (System.IO.File.Exists(System.IO.Path.Combine(path, "level.dat")))
+                {
+                    items.Add(new MinecraftLevelBrowserItem(path));
+                }
+                else if (System.IO.Directory.EnumerateDirectories(path, "*.*").Any())
+                {
+                    items.Add(new FolderBrowserItem(path));
+                }
+            }
+
+            return items;
+        }
+    }
+
+    public class MinecraftDimensionBrowserItem : FileBrowserItem
+    {
+        public MinecraftDimensionBrowserItem(string fullPathName, string dimensionId)
+            : base(fullPathName)
+        {
+            DimensionId = dimensionId;
+        }
+
+        public string DimensionId { get; private set; }
+
+        public override string GetDisplayName()
+        {
+            return DimensionId == "." ? "(Overworld)" : DimensionId;
+        }
+
+        public override Screen GetViewModel()
+        {
+            var viewModel = IoC.Get<LevelPreview.LevelViewModel>();
+            viewModel.PathName = FullPathName;
+            viewModel.DimensionId = DimensionId;
+            return viewModel;
+        }
+    }
+
+    public class MinecraftLevelBrowserItem : FolderBrowserItem
+    {
+        public MinecraftLevelBrowserItem(string fullPathName)
+            : base(fullPathName)
+        {
+        }
+
+        public override Screen GetViewModel()
+        {
+            var viewModel = IoC.Get<LevelPreview.LevelViewModel>();
+            viewModel.PathName = FullPathName;
+            return viewModel;
+        }
+
+        protected override CompositeCollection GetItems()
+        {
+            var items = new CompositeCollection();
+
+            if (!System.IO.Directory.Exists(FullPathName))
+                return items;
+
+            if (System.IO.Directory.Exists(System.IO.Path.Combine(FullPathName, "region")))
+            {
+                items.Add(new MinecraftDimensionBrowserItem(FullPathName, "."));
+            }
+
+            foreach (string path in System.IO.Directory.EnumerateDirectories(FullPathName))
+            {
+                if (System.IO.Directory.Exists(System.IO.Path.Combine(path, "region")))
+                {
+                    items.Add(new MinecraftDimensionBrowserItem(FullPathName, System.IO.Path.GetFileName(path)));
+                }
+            }
+
+            return items;
+        }
+    }
+
+    public class RegisteredFolderBrowserItem : FolderBrowserItem
+    {
+        public RegisteredFolderBrowserItem(IRegisteredFolder folder)
+            : base(folder.PathName)
+        {
+            Folder = folder;
+        }
+
+        public IRegisteredFolder Folder { get; private set; }
+
+        public override string GetDisplayName()
+        {
+            return Folder.DisplayName;
+        }
+    }
+}
