@@ -1,0 +1,22 @@
+using System.Collections.Generic;
+
+namespace Unmined.Core.GameRegistry.Blocks
+{
+    public class BlockInfo
+    {
+        public int BlockNumber { get; set; }
+
+        /// <summary>Null for the entry that stands for every data value of the block number.</summary>
+        public byte? BlockData { get; set; }
+
+        public string BlockId { get; set; }
+
+        public string DisplayName { get; set; }
+
+        public BlockType BlockType { get; set; }
+
+        public bool IsNonCovering { get; set; }
+
+        public ICollection<string> Tags { get; set; } = new List<string>();
+    }
+}

@@ -1,0 +1,8 @@
+namespace Unmined.Core.GameRegistry.Blocks
+{
+    public enum BlockType : byte
+    {
+        Block = 0,
+        Air = 1,
+    }
+}
