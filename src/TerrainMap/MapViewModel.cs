@@ -363,6 +363,7 @@ namespace Unmined.WpfApp.TerrainMap
                 {
                     FocusedBlockName = focusedBlockInfo.DisplayName;
                     FocusedBlockTextId = focusedBlockInfo.BlockId;
+                    FocusedBlockImage = GetBlockImage(FocusedBlock.Id, FocusedBlock.Data);
                 }
             }
         }

@@ -1,6 +1,5 @@
 using System.ComponentModel.Composition;
 using System.Reflection;
-using BizKit.Wpf.AppFramework;
 using Caliburn.Micro;
 using Unmined.Core.Instance;
 using Unmined.WpfApp.Screens.Browser;

@@ -2,7 +2,7 @@ using System;
 using System.Reflection;
 using Caliburn.Micro;
 
-namespace Unmined.WpfApp.Views
+namespace Unmined.WpfApp.Screens
 {
     public class WelcomeViewModel : Screen
     {

@@ -5,7 +5,6 @@ using System.Linq;
 using System.Windows;
 using BizKit.Data.Model;
 using Caliburn.Micro;
-using Unmined.Core.BlockInfo;
 using Unmined.Core.Instance;
 using Unmined.Core.Render.Satellite;
 using Unmined.Core.Render.Terrain;
@@ -13,7 +12,7 @@ using Unmined.Core.Stylesheets;
 using Unmined.Minecraft;
 using Unmined.Minecraft.Geometry;
 using Unmined.Minecraft.Nbt;
-using Unmined.WpfApp.Tools;
+using Unmined.WpfApp.Misc;
 using Unmined.WpfApp.TerrainMap;
 using Unmined.WpfApp.Views.MapTools;
 using Unmined.WpfControls.Map;
@@ -254,9 +253,9 @@ namespace Unmined.WpfApp.Views.LevelPreview
                 ProjectDimension pd = Project.GetDimension(d);
 
                 var factory = new TerrainRenderer();
-                var stylesheetOptionsGenerator = new TerrainRenderOptionsGenerator(pd.BlockInfoDictionary as IBlockIdResolver, pd.BlockInfoDictionary as IBlockTagResolver, Factory);
-                stylesheetOptionsGenerator.WithStyleSheets(UnminedInstance.StylesheetStore.Items.Where(entity => entity.IsEnabled).Select(i => i.Entity));
-                factory.Options = stylesheetOptionsGenerator.GenerateOptions();
+                var stylesheetOptionsGenerator = new TerrainRenderOptionsGenerator(pd.BlockInfoDictionary, Factory, Factory.Create<IRendererSettings>());
+                stylesheetOptionsGenerator.WithStyleSheets(UnminedInstance.GlobalStylesheetStore.Items.Where(entity => entity.IsEnabled).Select(i => i.Entity));
+                factory.Options = stylesheetOptionsGenerator.Generate();
 
                 TerrainRenderer = factory;
 
@@ -325,6 +324,7 @@ namespace Unmined.WpfApp.Views.LevelPreview
                     ProjectDimension.DbStore, 
                     ProjectDimension.SliceStore,
                     ProjectDimension.SliceOptions, 
+                    Factory.Create<IBlockFilterOptions>(),
                     ProjectDimension.BlockInfoDictionary);
                 if (IsActive)
                     TerrainUpdater.Start();
@@ -418,7 +418,7 @@ namespace Unmined.WpfApp.Views.LevelPreview
                 TerrainUpdater terrainUpdater = TerrainUpdater;
                 if (map == null || terrainUpdater == null)
                     return;
-                terrainUpdater.RequestedArea = !map.ContentViewport.ViewportRect.IsEmpty
+                terrainUpdater.RequestedBlockRect = !map.ContentViewport.ViewportRect.IsEmpty
                                                    ? new ContentViewport(map.ContentViewport.ContentLocation, 0,
                                                                          map.ContentViewport.ViewportRect.Size).
                                                          ContentRect.ToBlockRect()

@@ -5,7 +5,7 @@ using Unmined.Core.Stylesheets;
 using Unmined.Minecraft.Geometry;
 using MediaColor=System.Windows.Media.Color;
 
-namespace Unmined.WpfApp.Tools
+namespace Unmined.WpfApp.Misc
 {
     public static class Conversions
     {

@@ -364,8 +364,8 @@ namespace Unmined.WpfApp.Screens.LevelPreview
 
         private void InitializeMap()
         {
-            Contract.Requires<ArgumentNullException>(Config != null);
-            Contract.Requires<ArgumentNullException>(Config.ProjectDimension != null);
+            Contract.Requires(Config != null);
+            Contract.Requires(Config.ProjectDimension != null);
             _terrainUpdaterTimer = new DispatcherTimer(TerrainUpdaterInterval, DispatcherPriority.Background, (sender, args) =>
             {
                 _terrainUpdaterTimer.Stop();

@@ -1,5 +1,4 @@
 using Caliburn.Micro;
-using Unmined.WpfApp.Styles;
 
 namespace Unmined.WpfApp.Screens.MapTools
 {

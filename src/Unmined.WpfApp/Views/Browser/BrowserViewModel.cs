@@ -1,6 +1,5 @@
 using BizKit.Data.Model;
 using BizKit.Data.Tools;
-using BizKit.Wpf.AppFramework;
 using Caliburn.Micro;
 using System;
 using System.Collections.Generic;
@@ -10,7 +9,9 @@ using System.IO;
 using System.Linq;
 using System.Text;
 using System.Windows.Forms;
-using Unmined.WpfApp.Views.Browser.BrowserItems;
+using Unmined.WpfApp.Screens;
+using Unmined.WpfApp.Screens.Browser;
+using Unmined.WpfApp.Screens.Browser.BrowserItems;
 
 namespace Unmined.WpfApp.Views.Browser
 {

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 
-namespace Unmined.WpfApp.Views.Browser
+namespace Unmined.WpfApp.Screens.Browser
 {
     public interface IBrowserSettings
     {

@@ -1,4 +1,4 @@
-namespace Unmined.WpfApp.Views.Browser
+namespace Unmined.WpfApp.Screens.Browser
 {
     public interface IRegisteredFolder
     {

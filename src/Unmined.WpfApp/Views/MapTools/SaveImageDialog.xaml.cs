@@ -6,7 +6,8 @@ using System.Windows.Media.Imaging;
 using System.Windows.Threading;
 using BizKit.Data.Model;
 using Caliburn.Micro;
-using Unmined.Core.Db;
+using Unmined.Core.Tiles.Db;
+using Unmined.Core.Tiles.Slice;
 using Unmined.Core.Instance;
 using Unmined.Core.Render.Terrain;
 using Unmined.Minecraft.Geometry;
@@ -264,21 +265,21 @@ namespace Unmined.WpfApp.Views.MapTools
             renderer.ZoomLevel = 0;
             var fileName = sfd.FileName;
             var regionRect = this.RegionArea;
-            IntRect tileArea = RegionArea.ToChunkRect().ToBlockRect().ToIntRect(DbStore.AreaSize);
+            IntRect tileArea = RegionArea.ToChunkRect().ToBlockRect().ToIntRect(DbStore.TileSize);
             var cts = new CancellationTokenSource();
             this.GeneratorCts = cts;
             BlockRect imageSize = regionRect.ToChunkRect().ToBlockRect();
             WriteableBitmap bitmap = new WriteableBitmap(imageSize.Width, imageSize.Height, 96.0, 96.0,
                 PixelFormats.Pbgra32, null);
-            var tempSliceSourceGeneratorOptions = new SliceAreaGeneratorOptions();
+            var tempSliceSourceGeneratorOptions = new SliceTileGeneratorOptions();
             tempSliceSourceGeneratorOptions.MaxY = ProjectDimension.SliceOptions.MaxY;
             tempSliceSourceGeneratorOptions.UseUndergroundXRay = ProjectDimension.SliceOptions.UseUndergroundXRay;
-            tempSliceSourceGeneratorOptions.BlockTypes = new Core.BlockInfo.BlockType[4096];
+            tempSliceSourceGeneratorOptions.BlockTypes = new Core.GameRegistry.Blocks.BlockType[4096];
             tempSliceSourceGeneratorOptions.NonCoveringBlocks = new bool[4096];
             for (int i = 0; i < 4096; i++)
             {
-                Core.BlockInfo.IBlockInfo bi = ProjectDimension.BlockInfoDictionary.GetBlockInfo(i, 0);
-                tempSliceSourceGeneratorOptions.BlockTypes[i] = (bi != null) ? bi.BlockType : Core.BlockInfo.BlockType.Solid;
+                Core.GameRegistry.Blocks.BlockInfo bi = ProjectDimension.BlockInfoDictionary.GetBlockInfo(i, 0);
+                tempSliceSourceGeneratorOptions.BlockTypes[i] = (bi != null) ? bi.BlockType : Core.GameRegistry.Blocks.BlockType.Block;
                 tempSliceSourceGeneratorOptions.NonCoveringBlocks[i] = (bi != null) && bi.IsNonCovering;
             }
             var sliceSource = new AutoUpdatedSliceSource(new SliceStore(null), new DbChunkWrapperSource(ProjectDimension.ChunkSource), tempSliceSourceGeneratorOptions);
@@ -294,9 +295,9 @@ namespace Unmined.WpfApp.Views.MapTools
                                           Parallel.ForEach(tileArea.EnumPoints(), new ParallelOptions { TaskScheduler = TerrainTileSource.BackgroundTaskScheduler }, tilePoint =>
                                                                                                                         {
                                                                                                                             cts.Token.ThrowIfCancellationRequested();
-                                                                                                                            var tileData = new int[DbStore.AreaSize*DbStore.AreaSize];
+                                                                                                                            var tileData = new int[DbStore.TileSize*DbStore.TileSize];
                                                                                                                             var tileBlockRect =
-                                                                                                                                tilePoint.ToBlockRect(DbStore.AreaSize);
+                                                                                                                                tilePoint.ToBlockRect(DbStore.TileSize);
                                                                                                                             var tileChunkRect = tileBlockRect.ToChunkRect();
                                                                                                                             var inflateTileChunkRect = tileChunkRect.Inflate(1).ToBlockRect();
                                                                                                                             // Make sure we have neighbour chunks for proper lighting
@@ -304,7 +305,7 @@ namespace Unmined.WpfApp.Views.MapTools
                                                                                                                             try
                                                                                                                             {
                                                                                                                                 cts.Token.ThrowIfCancellationRequested();
-                                                                                                                                renderer.Render(sliceSource, null, tilePoint.ToBlockRect(DbStore.AreaSize), tileData, DbStore.AreaSize, 0, 0, 0, cts.Token);
+                                                                                                                                renderer.Render(sliceSource, null, tilePoint.ToBlockRect(DbStore.TileSize), tileData, DbStore.TileSize, 0, 0, 0, cts.Token);
                                                                                                                             }
                                                                                                                             finally
                                                                                                                             {
@@ -316,13 +317,13 @@ namespace Unmined.WpfApp.Views.MapTools
                                                                                                                                                                           new Int32Rect(0,
                                                                                                                                                                                         0,
                                                                                                                                                                                         DbStore.
-                                                                                                                                                                                            AreaSize,
+                                                                                                                                                                                            TileSize,
                                                                                                                                                                                         DbStore.
-                                                                                                                                                                                            AreaSize),
+                                                                                                                                                                                            TileSize),
                                                                                                                                                                           tileData,
-                                                                                                                                                                          DbStore.AreaSize*4,
-                                                                                                                                                                          (tilePoint.X - tileArea.X)*DbStore.AreaSize,
-                                                                                                                                                                          (tilePoint.Z - tileArea.Z)*DbStore.AreaSize);
+                                                                                                                                                                          DbStore.TileSize*4,
+                                                                                                                                                                          (tilePoint.X - tileArea.X)*DbStore.TileSize,
+                                                                                                                                                                          (tilePoint.Z - tileArea.Z)*DbStore.TileSize);
                                                                                                                                                                       RenderProgress ++;
                                                                                                                                                                   }, DispatcherPriority.Normal);                                                                
                                                                                                                         });

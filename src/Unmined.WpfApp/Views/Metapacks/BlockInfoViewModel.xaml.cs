@@ -2,7 +2,8 @@ using System.ComponentModel.Composition;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using Caliburn.Micro;
-using Unmined.Core.BlockInfo;
+using Unmined.Core.GameRegistry.Blocks;
+using Unmined.Core.Metapacks;
 using Unmined.Core.Instance;
 
 namespace Unmined.WpfApp.Views.Metapacks
@@ -10,15 +11,15 @@ namespace Unmined.WpfApp.Views.Metapacks
     public sealed class BlockInfoViewModel : Screen
     {
         private ImageSource _blockImage;
-        private IBlockInfo _blockInfo;
+        private IMetapackBlock _blockInfo;
 
         public BlockInfoViewModel() {
             if (Execute.InDesignMode) {
                 this.BlockInfo = new DesignTimeBlockInfo {
-                    BlockType = BlockType.Solid,
+                    BlockType = BlockType.Block,
                     DisplayName = "Test block",
                     IsNonCovering = false,
-                    TextId = "unmined.testblock",
+                    BlockId = "unmined.testblock",
                     Tags = new[] {"#one", "#terrain.two"},
                     RenderClass = "Simple"
                 };
@@ -33,15 +34,16 @@ namespace Unmined.WpfApp.Views.Metapacks
                 if (BlockIdResolver == null) {
                     return null;
                 }
-                var resolved = BlockIdResolver.Resolve(this.BlockInfo.TextId);
-                if (!resolved.Found) {
+                int id;
+                byte? data;
+                if (!BlockIdResolver.GetBlockNumber(this.BlockInfo.BlockId, out id, out data)) {
                     return null;
                 }
-                return resolved.BlockId.ToString();
+                return id.ToString();
             }
         }
 
-        public IBlockIdResolver BlockIdResolver { get; set; }
+        public IBlockInfoDictionary BlockIdResolver { get; set; }
 
         public ImageSource BlockImage {
             get { return _blockImage; }
@@ -54,7 +56,7 @@ namespace Unmined.WpfApp.Views.Metapacks
             }
         }
 
-        public IBlockInfo BlockInfo {
+        public IMetapackBlock BlockInfo {
             get { return _blockInfo; }
             set {
                 if (Equals(value, _blockInfo)) {
@@ -74,16 +76,17 @@ namespace Unmined.WpfApp.Views.Metapacks
             {
                 return null;
             }
-            if (UnminedInstance.BlockRenderer == null) {
+            if (UnminedInstance.GlobalBlockRenderer == null) {
                 return null;
             }
-            var resolved = BlockIdResolver.Resolve(this.BlockInfo.TextId);
-            if (!resolved.Found) {
+            int id;
+            byte? data;
+            if (!BlockIdResolver.GetBlockNumber(this.BlockInfo.BlockId, out id, out data)) {
                 return null;
             }
             var outputImage = new WriteableBitmap(32, 32, 96, 96, PixelFormats.Pbgra32, null);
-            UnminedInstance.BlockRenderer.Render(outputImage, 0, 0, 32,
-                resolved.BlockId, 0);
+            UnminedInstance.GlobalBlockRenderer.Render(outputImage, 0, 0, 32,
+                id, 0);
             return outputImage;
         }
     }

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.IO;
 using Caliburn.Micro;
+using Unmined.Core;
 
 namespace Unmined.WpfApp.Views.Settings
 {

@@ -75,7 +75,7 @@ namespace Unmined.WpfApp.Views.Stylesheets
             var color = default(Unmined.Common.Graphics.RgbColor);
             StepColor = string.IsNullOrWhiteSpace(Step.ColorId)
                 ? "#ffffff" 
-                : TerrainRenderOptionsGenerator.LookupColor(Step.ColorId, ColorResolver, ref color)
+                : TerrainRenderOptionsGenerator.LookupColor(Step.ColorId, ColorResolver, out color)
                     ? color.ToString()
                     : new Unmined.Common.Graphics.RgbColor(255, 0, 255).ToString();
         }

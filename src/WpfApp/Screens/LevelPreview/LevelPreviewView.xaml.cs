@@ -1,4 +1,5 @@
 using System.Windows.Controls;
+using System.Windows.Input;
 
 namespace Unmined.WpfApp.Screens.LevelPreview
 {
@@ -7,6 +8,11 @@ namespace Unmined.WpfApp.Screens.LevelPreview
         public LevelPreviewView()
         {
             InitializeComponent();
+        }
+
+        private void GoToLocationTextOnPreviewKeyDown(object sender, KeyEventArgs e)
+        {
+            ((LevelPreviewViewModel)DataContext).GoToLocationTextPreviewKeyDown(e);
         }
     }
 }

@@ -75,7 +75,7 @@ namespace Unmined.WpfApp.Screens.MapTools.Blocks
         {
             base.OnInitialize();
 
-            DisplayName = "Block filter";
+            DisplayName = "Block list";
             ItemsViewModel = new Common.ItemsViewModel<BlockInfo>()
             {
                 ItemViewmodelResolver = new ViewmodelResolver<

@@ -6,7 +6,6 @@ using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
 using BizKit.Data.Model;
-using BizKit.Wpf.Utilities;
 using Caliburn.Micro;
 using Unmined.Core.Export;
 using Unmined.Core.Instance;
@@ -14,7 +13,6 @@ using Unmined.Core.Render.Terrain;
 using Unmined.Core.Tiles.Db;
 using Unmined.Core.Tiles.Slice;
 using Unmined.Minecraft.Geometry;
-using Unmined.WpfApp.Annotations;
 using Unmined.WpfApp.TerrainMap;
 
 namespace Unmined.WpfApp.Screens.MapTools.Export

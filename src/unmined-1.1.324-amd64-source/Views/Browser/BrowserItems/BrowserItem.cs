@@ -1,9 +1,10 @@
+using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
 using System.Windows.Data;
 using Caliburn.Micro;
 
-namespace Unmined.WpfApp.Views.Browser.BrowserItems
+namespace Unmined.WpfApp.Screens.Browser.BrowserItems
 {
     public abstract class BrowserItem : PropertyChangedBase
     {
@@ -11,6 +12,8 @@ namespace Unmined.WpfApp.Views.Browser.BrowserItems
         {
             get { return GetDisplayName(); }
         }
+
+        public int SortGroup { get; set; }
 
         public abstract string GetDisplayName();
 
@@ -57,6 +60,7 @@ namespace Unmined.WpfApp.Views.Browser.BrowserItems
     public class FolderBrowserItem : FileBrowserItem
     {
         private bool _isExpanded;
+        private BindableCollection<BrowserItem> _items;
 
         public FolderBrowserItem(string fullPathName)
             : base(fullPathName)
@@ -74,14 +78,28 @@ namespace Unmined.WpfApp.Views.Browser.BrowserItems
             }
         }
 
-        public CompositeCollection Items
+        public BindableCollection<BrowserItem> Items
         {
-            get { return GetItems(); }
+            get
+            {
+                if (_items == null)
+                {
+                    _items = new BindableCollection<BrowserItem>();
+                    RefreshItems();
+                }
+                return _items;
+            }
         }
 
-        protected virtual CompositeCollection GetItems()
+        public virtual void RefreshItems()
         {
-            var items = new CompositeCollection();
+            Items.Clear();
+            Items.AddRange(GetItems().OrderBy(item => item.SortGroup).ThenBy(item => item.DisplayName));
+        }
+
+        protected virtual List<BrowserItem> GetItems()
+        {
+            var items = new List<BrowserItem>();
 
             if (!System.IO.Directory.Exists(FullPathName))
                 return items;
@@ -132,60 +150,6 @@ namespace Unmined.WpfApp.Views.Browser.BrowserItems
             viewModel.PathName = FullPathName;
             viewModel.DimensionId = DimensionId;
             return viewModel;
-        }
-    }
-
-    public class MinecraftLevelBrowserItem : FolderBrowserItem
-    {
-        public MinecraftLevelBrowserItem(string fullPathName)
-            : base(fullPathName)
-        {
-        }
-
-        public override Screen GetViewModel()
-        {
-            var viewModel = IoC.Get<LevelPreview.LevelViewModel>();
-            viewModel.PathName = FullPathName;
-            return viewModel;
-        }
-
-        protected override CompositeCollection GetItems()
-        {
-            var items = new CompositeCollection();
-
-            if (!System.IO.Directory.Exists(FullPathName))
-                return items;
-
-            if (System.IO.Directory.Exists(System.IO.Path.Combine(FullPathName, "region")))
-            {
-                items.Add(new MinecraftDimensionBrowserItem(FullPathName, "."));
-            }
-
-            foreach (string path in System.IO.Directory.EnumerateDirectories(FullPathName))
-            {
-                if (System.IO.Directory.Exists(System.IO.Path.Combine(path, "region")))
-                {
-                    items.Add(new MinecraftDimensionBrowserItem(FullPathName, System.IO.Path.GetFileName(path)));
-                }
-            }
-
-            return items;
-        }
-    }
-
-    public class RegisteredFolderBrowserItem : FolderBrowserItem
-    {
-        public RegisteredFolderBrowserItem(IRegisteredFolder folder)
-            : base(folder.PathName)
-        {
-            Folder = folder;
-        }
-
-        public IRegisteredFolder Folder { get; private set; }
-
-        public override string GetDisplayName()
-        {
-            return Folder.DisplayName;
         }
     }
 }

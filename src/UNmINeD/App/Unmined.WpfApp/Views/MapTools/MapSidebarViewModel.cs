@@ -1,7 +1,7 @@
 using Caliburn.Micro;
-using SimpleInjector;
 using System.ComponentModel.Composition;
-using Unmined.Core.Db;
+using Unmined.Core.Tiles.Db;
+using Unmined.Core.Tiles.Slice;
 using Unmined.Core.Render.Terrain;
 using Unmined.Core.Instance;
 using Unmined.Minecraft.World;

@@ -4,7 +4,7 @@ using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using Caliburn.Micro;
 using Unmined.Core.Stylesheets;
-using Unmined.WpfApp.Tools;
+using Unmined.WpfApp.Misc;
 using Colors = System.Windows.Media.Colors;
 
 namespace Unmined.WpfApp.Views.Stylesheets

@@ -1,7 +1,7 @@
 using System;
-using BizKit.Data;
 using Caliburn.Micro;
 using Unmined.Core.Stylesheets;
+using Unmined.WpfApp.Screens.Stylesheets;
 
 namespace Unmined.WpfApp.Views.Stylesheets
 {

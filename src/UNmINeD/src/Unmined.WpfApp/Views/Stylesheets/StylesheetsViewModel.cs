@@ -3,7 +3,7 @@ using System.ComponentModel;
 using System.Linq;
 using System.Linq.Expressions;
 using Caliburn.Micro;
-using Unmined.Core.Metapacks;
+using Unmined.Core.Persist;
 using Unmined.Core.Stylesheets;
 
 namespace Unmined.WpfApp.Views.Stylesheets

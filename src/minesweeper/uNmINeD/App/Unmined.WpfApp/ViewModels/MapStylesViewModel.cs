@@ -1,12 +1,10 @@
 using System.ComponentModel.Composition;
-using BizKit.Wpf.Caliburn.Extensions;
 using Caliburn.Micro;
 using Microsoft.Win32;
 using Unmined.Core;
 using Unmined.Core.Instance;
 using Unmined.Core.Render;
 using Unmined.Core.Render.Terrain;
-using Unmined.WpfApp.Dialogs;
 using Unmined.WpfApp.TerrainMap;
 using Unmined.WpfApp.Views;
 

@@ -7,21 +7,17 @@ using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
 using BizKit.Data.Model;
-using BizKit.Wpf.Caliburn.Extensions;
 using Caliburn.Micro;
-using Common.Logging;
-using SimpleInjector;
 using Unmined.Core;
-using Unmined.Core.BlockInfo;
-using Unmined.Core.Db;
-using Unmined.Core.Entities;
+using Unmined.Core.GameRegistry.Blocks;
+using Unmined.Core.Tiles.Db;
+using Unmined.Core.Tiles.Slice;
 using Unmined.Core.Export;
 using Unmined.Core.Instance;
 using Unmined.Core.Render;
 using Unmined.Core.Render.Terrain;
 using Unmined.Minecraft.Geometry;
 using Unmined.Minecraft.World;
-using Unmined.Minecraft.World.Nbt;
 using Unmined.WpfApp.TerrainMap;
 using Unmined.WpfApp.Views;
 
@@ -193,7 +189,7 @@ namespace Unmined.WpfApp.Views.MapTools
         }
 
         public TerrainRenderOptions RendererOptions { get; set; }
-        public IHaveChunks<ISliceArea> SliceSource { get; set; }
+        public IHaveChunks<ISliceTile> SliceSource { get; set; }
 
         public void Abort()
         {
@@ -213,15 +209,15 @@ namespace Unmined.WpfApp.Views.MapTools
             {
                 try
                 {
-                    var options = new SliceAreaGeneratorOptions();
+                    var options = new SliceTileGeneratorOptions();
                     options.MaxY = ProjectDimension.SliceOptions.MaxY;
                     options.UseUndergroundXRay = ProjectDimension.SliceOptions.UseUndergroundXRay;
                     options.BlockTypes = new BlockType[4096];
                     options.NonCoveringBlocks = new bool[4096];
                     for(int i = 0; i < 4096; i++)
                     {
-                        IBlockInfo bi = ProjectDimension.BlockInfoDictionary.GetBlockInfo(i);
-                        options.BlockTypes[i] = bi != null ? bi.BlockType : BlockType.Opaque;
+                        BlockInfo bi = ProjectDimension.BlockInfoDictionary.GetBlockInfo(i, null);
+                        options.BlockTypes[i] = bi != null ? bi.BlockType : BlockType.Block;
                         options.NonCoveringBlocks[i] = bi != null && bi.IsNonCovering;
                     }
                     var maxZoom = MaxZoom;
@@ -235,9 +231,9 @@ namespace Unmined.WpfApp.Views.MapTools
                         MinZoom = minZoom,
                         OutputPath = OutputFolder,
                         SliceSource =
-                            new AutoUpdatedSliceSource(new SliceStore(), new DbChunkWrapperSource(ProjectDimension.ChunkSource),
+                            new AutoUpdatedSliceSource(new SliceStore(null), new DbChunkWrapperSource(ProjectDimension.ChunkSource),
                                 options),
-                        RenderOptions = RendererOptions
+                        RendererOptions = RendererOptions
                     });
                     generator.Progress += delegate(object sender, int i)
                     {

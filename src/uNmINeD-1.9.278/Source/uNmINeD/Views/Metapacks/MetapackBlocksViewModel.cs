@@ -4,7 +4,7 @@ using System.ComponentModel.Composition;
 using System.Linq;
 using BizKit.Data.Tools;
 using Caliburn.Micro;
-using Unmined.Core.BlockInfo;
+using Unmined.Core.GameRegistry.Blocks;
 using Unmined.Core.Instance;
 using Unmined.Core.Metapacks;
 
@@ -37,7 +37,7 @@ namespace Unmined.WpfApp.Views.Metapacks
 
         #region Public Properties
 
-        public IBlockIdResolver BlockIdResolver { get; set; }
+        public IBlockInfoDictionary BlockIdResolver { get; set; }
 
         public BlockViewModel BlockViewModel
         {
@@ -234,7 +234,7 @@ namespace Unmined.WpfApp.Views.Metapacks
             base.OnInitialize();
             if (BlockIdResolver == null)
             {
-                BlockIdResolver = UnminedInstance.BlockInfoDictionary;
+                BlockIdResolver = UnminedInstance.GlobalBlockInfoDictionary;
             }
             UpdateBlocks();
         }
@@ -249,16 +249,18 @@ namespace Unmined.WpfApp.Views.Metapacks
             {
                 var blockList = Metapack.Blocks
                     .Where(info => string.IsNullOrWhiteSpace(SearchText) ||
-                                   info.TextId.IndexOf(SearchText, StringComparison.InvariantCultureIgnoreCase) >= 0)
+                                   info.BlockId.IndexOf(SearchText, StringComparison.InvariantCultureIgnoreCase) >= 0)
                     .OrderBy(info =>
                     {
-                        var id = BlockIdResolver.Resolve(info.TextId).BlockId;
-                        return id.ToString("D5") + info.TextId;
+                        int id;
+                        byte? data;
+                        BlockIdResolver.GetBlockNumber(info.BlockId, out id, out data);
+                        return id.ToString("D5") + info.BlockId;
                     }).ToList();
-                Blocks = new VirtualizingCollection<BlockInfoViewModel, IBlockInfo>(blockList, info =>
+                Blocks = new VirtualizingCollection<BlockInfoViewModel, IMetapackBlock>(blockList, info =>
                 {
                     var viewModel = IoC.Get<BlockInfoViewModel>();
-                    viewModel.BlockIdResolver = UnminedInstance.BlockInfoDictionary;
+                    viewModel.BlockIdResolver = UnminedInstance.GlobalBlockInfoDictionary;
                     viewModel.BlockInfo = info;
                     viewModel.ConductWith(this);
                     return viewModel;

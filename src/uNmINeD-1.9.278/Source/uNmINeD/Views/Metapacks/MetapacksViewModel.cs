@@ -1,6 +1,7 @@
 using System.ComponentModel;
 using Caliburn.Micro;
 using Unmined.Core.Metapacks;
+using Unmined.Core.Persist;
 
 namespace Unmined.WpfApp.Views.Metapacks
 {

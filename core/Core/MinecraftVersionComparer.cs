@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 
-namespace Unmined.WpfApp.Views.Settings
+namespace Unmined.Core
 {
     public class MinecraftVersionComparer : IComparer<string>
     {

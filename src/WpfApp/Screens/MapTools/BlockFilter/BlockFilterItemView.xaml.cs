@@ -1,0 +1,12 @@
+using System.Windows.Controls;
+
+namespace Unmined.WpfApp.Screens.MapTools.BlockFilter
+{
+    public partial class BlockFilterItemView : UserControl
+    {
+        public BlockFilterItemView()
+        {
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,12 @@
+using System.Windows.Controls;
+
+namespace Unmined.WpfApp.Screens
+{
+    public partial class ShellView : UserControl
+    {
+        public ShellView()
+        {
+            InitializeComponent();
+        }
+    }
+}
