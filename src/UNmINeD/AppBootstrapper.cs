@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.ComponentModel.Composition;
 using System.ComponentModel.Composition.Hosting;
 using System.IO;
@@ -15,6 +16,8 @@ namespace Unmined.WpfApp
     /// </summary>
     public class AppBootstrapper : BootstrapperBase
     {
+        private CompositionContainer _container;
+
         public AppBootstrapper()
         {
             Initialize();
@@ -33,27 +36,49 @@ namespace Unmined.WpfApp
             var container = new CompositionContainer();
             container.Compose(batch);
 
-            IoC.GetInstance = (service, key) =>
-            {
-                var exported = container.GetExportedValues<object>(key ?? AttributedModelServices.GetContractName(service)).FirstOrDefault();
-                if (exported != null) return exported;
-                var instance = Activator.CreateInstance(service);
-                container.SatisfyImportsOnce(instance);
-                return instance;
-            };
-            IoC.GetAllInstances = service => container.GetExportedValues<object>(AttributedModelServices.GetContractName(service));
+            IoC.GetInstance = (service, key) => GetInstance(container, service, key);
+            IoC.GetAllInstances = service => GetAllInstances(container, service);
             IoC.BuildUp = container.SatisfyImportsOnce;
             return container;
         }
 
         protected override void Configure()
         {
-            Compose(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data"));
+            _container = Compose(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data"));
+        }
+
+        protected override object GetInstance(Type service, string key)
+        {
+            return GetInstance(_container, service, key);
+        }
+
+        protected override IEnumerable<object> GetAllInstances(Type service)
+        {
+            return GetAllInstances(_container, service);
+        }
+
+        protected override void BuildUp(object instance)
+        {
+            _container.SatisfyImportsOnce(instance);
         }
 
         protected override void OnStartup(object sender, EventArgs e)
         {
             DisplayRootViewFor<ShellViewModel>();
+        }
+
+        private static object GetInstance(CompositionContainer container, Type service, string key)
+        {
+            var exported = container.GetExportedValues<object>(key ?? AttributedModelServices.GetContractName(service)).FirstOrDefault();
+            if (exported != null) return exported;
+            var instance = Activator.CreateInstance(service);
+            container.SatisfyImportsOnce(instance);
+            return instance;
+        }
+
+        private static IEnumerable<object> GetAllInstances(CompositionContainer container, Type service)
+        {
+            return container.GetExportedValues<object>(AttributedModelServices.GetContractName(service));
         }
     }
 }

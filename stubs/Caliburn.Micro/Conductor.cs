@@ -110,7 +110,7 @@ namespace Caliburn.Micro
                     ChangeActiveItem(item, false);
                 }
 
-                /// <summary>Closing removes the item; when it was active, the item after it (else the one before) is activated.</summary>
+                /// <summary>Closing removes the item; when it was active, the item before it (else the one after) is activated.</summary>
                 public override void DeactivateItem(T item, bool close)
                 {
                     if (item == null)
@@ -118,7 +118,7 @@ namespace Caliburn.Micro
                     if (close && item.Equals(ActiveItem))
                     {
                         var index = Items.IndexOf(item);
-                        ChangeActiveItem(index + 1 < Items.Count ? Items[index + 1] : index > 0 ? Items[index - 1] : null, true);
+                        ChangeActiveItem(index > 0 ? Items[index - 1] : Items.Count > 1 ? Items[1] : null, true);
                     }
                     else
                     {

@@ -1,5 +1,6 @@
 using System.ComponentModel.Composition;
 using System.Reflection;
+using BizKit.Wpf.AppFramework;
 using Caliburn.Micro;
 using Unmined.Core.Instance;
 using Unmined.WpfApp.Screens.Browser;

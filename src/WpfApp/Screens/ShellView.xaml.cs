@@ -1,8 +1,8 @@
-using System.Windows.Controls;
+using System.Windows;
 
 namespace Unmined.WpfApp.Screens
 {
-    public partial class ShellView : UserControl
+    public partial class ShellView : Window
     {
         public ShellView()
         {

@@ -6,6 +6,7 @@ using System.Linq;
 using System.Text;
 using BizKit.Data.Model;
 using BizKit.Data.Tools;
+using BizKit.Wpf.AppFramework;
 using Caliburn.Micro;
 using Unmined.WpfApp.Screens.Browser.BrowserItems;
 using Screen = Caliburn.Micro.Screen;

@@ -1,5 +1,6 @@
 using BizKit.Data.Model;
 using BizKit.Data.Tools;
+using BizKit.Wpf.AppFramework;
 using Caliburn.Micro;
 using System;
 using System.Collections.Generic;

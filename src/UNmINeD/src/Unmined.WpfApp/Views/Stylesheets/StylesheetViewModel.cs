@@ -1,4 +1,5 @@
 using System;
+using BizKit.Data;
 using Caliburn.Micro;
 using Unmined.Core.Stylesheets;
 using Unmined.WpfApp.Screens.Stylesheets;
