@@ -38,7 +38,7 @@ namespace Unmined.WpfApp
 
             IoC.GetInstance = (service, key) => GetInstance(container, service, key);
             IoC.GetAllInstances = service => GetAllInstances(container, service);
-            IoC.BuildUp = container.SatisfyImportsOnce;
+            IoC.BuildUp = instance => container.SatisfyImportsOnce(instance);
             return container;
         }
 

@@ -16,7 +16,7 @@ namespace Unmined.WpfApp.Screens.Common
             return resolver == null ? null : resolver.Resolve(values[0]);
         }
 
-        public object[] ConvertBack(object value, Type[] targetTypes, object[] parameter, CultureInfo culture)
+        public object[] ConvertBack(object value, Type[] targetTypes, object parameter, CultureInfo culture)
         {
             throw new NotSupportedException();
         }
