@@ -1,0 +1,95 @@
+using System.IO;
+using System.Linq;
+using System.Windows;
+using BizKit.Data.Model;
+using Caliburn.Micro;
+using Unmined.Core.Instance;
+using Unmined.Core.Render.Terrain;
+using Unmined.Core.Stylesheets;
+using Unmined.Minecraft.Geometry;
+using Unmined.WpfApp.Screens.MapTools;
+using Unmined.WpfApp.Screens.MapTools.Export;
+using Unmined.WpfControls.Map.Model;
+using Xunit;
+
+namespace Unmined.Tests.Program
+{
+    /// <summary>The map's sidebar screens, composed and given their parts as the sidebar gives them.</summary>
+    public class MapToolsTests
+    {
+        private static readonly ProjectDimension Dimension = App.Get<UnminedInstance>().GetProject(TestWorld.Create()).GetDimension(".");
+
+        [Fact]
+        public void TheNavigationPanelShowsTheWorldAndGoesToItsPlaces()
+        {
+            var map = new Map { ContentLocation = new Point(-1.5, 600) };
+            var navigation = App.Get<MapNavigationViewModel>();
+            navigation.Map = map;
+            navigation.ProjectDimension = Dimension;
+            App.Activate(navigation);
+
+            Assert.Equal(new BlockPoint(-2, 600), navigation.BlockPosition);
+            Assert.Equal(new ChunkPoint(-1, 37), navigation.ChunkPosition);
+            Assert.Equal(new RegionPoint(-1, 1), navigation.RegionPosition);
+            Assert.Equal(new[] { "12345", "default", "1" }, new[] { navigation.LevelSeed, navigation.GeneratorName, navigation.GeneratorVersion });
+            navigation.GoToSpawnPosition();
+            Assert.Equal(new Point(8, -8), map.ContentLocation);
+            navigation.GoToPlayerPosition();
+            Assert.Equal(new Point(20, -31), map.ContentLocation);
+        }
+
+        [Fact]
+        public void TheWebExportWritesTheTilesAndThePage()
+        {
+            var folder = Path.Combine(Path.GetTempPath(), "unmined-web-" + System.Guid.NewGuid().ToString("N"));
+            var export = WebExport(folder);
+
+            export.Generate();
+            App.WaitFor(() => !export.Generating);
+
+            Assert.True(export.Done);
+            var tiles = Directory.GetFiles(Path.Combine(folder, "tiles"), "*.jpg", SearchOption.AllDirectories);
+            Assert.Equal(20, tiles.Length);
+            Assert.Equal(new[] { 20, 20 }, new[] { export.RenderProgress, export.RenderProgressMax });
+            var options = File.ReadAllLines(Path.Combine(folder, "unmined.options.js"));
+            Assert.Contains("var minZoom = -1", options);
+            Assert.Contains("var minRegionX = -1", options);
+            Assert.Contains("var maxRegionZ = 0", options);
+            Assert.True(File.Exists(Path.Combine(folder, "unmined.js")));
+            Assert.True(File.Exists(Path.Combine(folder, "index.html")));
+        }
+
+        [Fact]
+        public void AnAbortedWebExportStopsWithoutThePage()
+        {
+            var folder = Path.Combine(Path.GetTempPath(), "unmined-web-" + System.Guid.NewGuid().ToString("N"));
+            var export = WebExport(folder);
+            export.PropertyChanged += (sender, args) =>
+            {
+                if (args.PropertyName == nameof(export.RenderProgress)) export.Abort();
+            };
+
+            export.Generate();
+            App.WaitFor(() => !export.Generating);
+
+            Assert.False(export.Done);
+            Assert.Single(Directory.GetFiles(Path.Combine(folder, "tiles"), "*.jpg", SearchOption.AllDirectories));
+            Assert.False(File.Exists(Path.Combine(folder, "index.html")));
+        }
+
+        private static GoogleMapsViewModel WebExport(string folder)
+        {
+            var factory = App.Get<IFactory>();
+            var generator = new TerrainRenderOptionsGenerator(Dimension.BlockInfoDictionary, factory, factory.Create<IRendererSettings>());
+            var export = App.Get<GoogleMapsViewModel>();
+            export.ProjectDimension = Dimension;
+            export.SlicerSettings = Dimension.SliceOptions;
+            export.BlockFilterOptions = factory.Create<IBlockFilterOptions>();
+            export.TerrainRenderer = new TerrainRenderer { Options = generator.Generate() };
+            App.Activate(export);
+            export.MinZoom = 1;
+            export.OutputFolder = folder;
+            return export;
+        }
+    }
+}
