@@ -1,3 +1,4 @@
+// A plain stand-in for the web export page's script: no online map service.
 // Shows the exported tiles: drag to pan, wheel to zoom. The settings come from unmined.options.js.
 // Zoom index i (0..maxZoom) shows the tiles of zoom level i + minZoom, where a block is 2^(i + minZoom) pixels.
 (function () {

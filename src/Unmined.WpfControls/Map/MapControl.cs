@@ -1,3 +1,5 @@
+// A plain stand-in for the map control: draws the layers of a map, pans, zooms and reports the mouse.
+
 using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;

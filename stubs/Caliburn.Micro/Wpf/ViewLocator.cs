@@ -33,7 +33,10 @@ namespace Caliburn.Micro
 
     public static class ViewModelBinder
     {
-        /// <summary>A button named X calls the model's method X(), enabled by its property CanX when there is one.</summary>
+        /// <summary>
+        /// A button named X calls the model's method X(), enabled by its property CanX when there is one; the search
+        /// stops at elements bound to a model of their own.
+        /// </summary>
         public static void Bind(object model, DependencyObject view)
         {
             if (view is FrameworkElement element)
@@ -47,7 +50,7 @@ namespace Caliburn.Micro
 
         private static void BindButtons(object model, DependencyObject root, DependencyObject element)
         {
-            if (element != root && element is UserControl)
+            if (element != root && element.ReadLocalValue(FrameworkElement.DataContextProperty) != DependencyProperty.UnsetValue)
                 return;
             if (element is ButtonBase button && !string.IsNullOrEmpty(button.Name))
             {

@@ -1,3 +1,5 @@
+// A plain stand-in for the block icon renderer: a square of the block's colour, no textures.
+
 using Unmined.Core.Render.Terrain;
 
 namespace Unmined.Core.Render.Satellite

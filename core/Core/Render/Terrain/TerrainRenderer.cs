@@ -1,3 +1,5 @@
+// A plain stand-in for the terrain renderer: one colour per block, relief shading and night mode, no textures.
+
 using System;
 using System.Collections.Generic;
 using System.Linq;
