@@ -26,6 +26,7 @@ namespace Unmined.Tests.Program
             Assert.Same(App.Get<IFactory>(), browser.Factory);
             Assert.Same(App.Get<UnminedInstance>(), App.Get<LevelViewModel>().UnminedInstance);
             var welcome = Assert.IsType<WelcomeViewModel>(browser.ActiveItem);
+            Assert.True(welcome.IsActive);
             var version = typeof(AppBootstrapper).Assembly.GetName().Version;
             Assert.Equal(version.Major + "." + version.Minor + "." + version.Build + "dev", welcome.Version);
             Assert.Equal(BuildInfo.BuildDate, welcome.BuildDate);
