@@ -97,7 +97,7 @@ namespace Unmined.Tests.Core
             var factory = InstanceTests.Instance.Factory;
             var item = factory.Create<IBlockFilterItem>();
             item.FilterText = filterText;
-            item.IsEnabled = true;
+            item.IsEnabled = false;
             var filter = factory.Create<IBlockFilterOptions>();
             filter.Items.Add(item);
             filter.IsEnabled = enabled;

@@ -68,10 +68,12 @@ namespace Unmined.Tests.Program
             Assert.Equal(new[] { "(Overworld)", "DIM-1" }, alpha.Items.Select(item => item.DisplayName));
             Assert.Empty(((MinecraftLevelBrowserItem)worlds.Items[1]).Items);
 
+            var before = worlds.Items.ToList();
             Directory.Move(TestWorld.Create(false), Path.Combine(folder, "Gamma"));
             Assert.Equal(3, worlds.Items.Count);
             worlds.RefreshItems();
             Assert.Equal(new[] { "Alpha", "Beta", "Gamma", "Other" }, worlds.Items.Select(item => item.DisplayName));
+            Assert.Equal(before, worlds.Items.Where(item => item.DisplayName != "Gamma"));
 
             browser.SelectedItem = alpha.Items[1];
             var level = Assert.IsType<LevelViewModel>(browser.ActiveItem);

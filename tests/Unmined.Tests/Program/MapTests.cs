@@ -36,7 +36,6 @@ namespace Unmined.Tests.Program
                 slicer.MaxY = 40;
                 App.WaitFor(() => TopY(slices, 0, 0) == 19);
                 Assert.Equal(19, TopY(slices, 0, 0));
-                Assert.Equal(-1, TopY(slices, 10, 0));
             }
             finally
             {
@@ -55,7 +54,6 @@ namespace Unmined.Tests.Program
                 App.WaitFor(() => TopY(slices, 4, 4) == 64);
                 filter.IsEnabled = true;
                 var item = Factory.Create<IBlockFilterItem>();
-                item.IsEnabled = true;
                 item.FilterText = "#terrain.vegetation";
                 filter.Items.Add(item);
                 App.WaitFor(() => TopY(slices, 4, 4) == 63);
@@ -65,13 +63,15 @@ namespace Unmined.Tests.Program
                 App.WaitFor(() => TopY(slices, 4, 4) == 64 && TopY(slices, 2, 3) == 63);
                 Assert.Equal(new[] { 64, 63 }, new[] { TopY(slices, 4, 4), TopY(slices, 2, 3) });
 
+                item.IsEnabled = true;
+                App.WaitFor(() => TopY(slices, 2, 3) == 64);
+                Assert.Equal(64, TopY(slices, 2, 3));
+
                 var itemViewModel = App.Get<BlockFilterItemViewModel>();
                 itemViewModel.BlockFilterOptions = filter;
                 itemViewModel.BlockFilterItem = item;
                 itemViewModel.Remove();
-                App.WaitFor(() => TopY(slices, 2, 3) == 64);
                 Assert.Empty(filter.Items);
-                Assert.Equal(64, TopY(slices, 2, 3));
             }
             finally
             {

@@ -26,7 +26,7 @@ namespace Unmined.Core.Tiles.Slice
                 return options;
 
             var lines = blockFilterOptions.Items
-                .Where(item => item.IsEnabled && item.FilterText != null)
+                .Where(item => !item.IsEnabled && item.FilterText != null)
                 .SelectMany(item => item.FilterText.Split('\n'))
                 .Select(line => line.Trim())
                 .Where(line => line.Length > 0);

@@ -93,8 +93,14 @@ namespace Unmined.WpfApp.Screens.Browser.BrowserItems
 
         public virtual void RefreshItems()
         {
-            Items.Clear();
-            Items.AddRange(GetItems().OrderBy(item => item.SortGroup).ThenBy(item => item.DisplayName));
+            List<BrowserItem> items = GetItems().OrderBy(item => item.SortGroup).ThenBy(item => item.DisplayName)
+                .Select(item => Items.OfType<FileBrowserItem>().FirstOrDefault(old => old.FullPathName == ((FileBrowserItem)item).FullPathName) ?? item)
+                .ToList();
+            foreach (BrowserItem item in Items.Except(items).ToList())
+                Items.Remove(item);
+            for (int i = 0; i < items.Count; i++)
+                if (i == Items.Count || Items[i] != items[i])
+                    Items.Insert(i, items[i]);
         }
 
         protected virtual List<BrowserItem> GetItems()
