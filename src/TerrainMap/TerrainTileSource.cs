@@ -11,13 +11,8 @@ using Unmined.WpfControls.Map.Infrastructure;
 
 namespace Unmined.WpfApp.TerrainMap
 {
-    /// <summary>
-    /// The tiles of the terrain layer: drawn by the terrain renderer from the slice source, drawn again when the
-    /// slices change or when asked to.
-    /// </summary>
     public class TerrainTileSource : TileSource
     {
-        /// <summary>Where the long background work (the exports) runs.</summary>
         public static readonly TaskScheduler BackgroundTaskScheduler =
             new QueuedTaskScheduler(Environment.ProcessorCount, "Background", false, ThreadPriority.BelowNormal);
 

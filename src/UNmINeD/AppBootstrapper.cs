@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.ComponentModel.Composition;
 using System.ComponentModel.Composition.Hosting;
 using System.IO;
@@ -11,74 +10,51 @@ using Unmined.WpfApp.Screens;
 
 namespace Unmined.WpfApp
 {
-    /// <summary>
-    /// Starts the program: composes the shared parts and shows the shell.
-    /// </summary>
-    public class AppBootstrapper : BootstrapperBase
-    {
-        private CompositionContainer _container;
+	public class AppBootstrapper : BootstrapperBase
+	{
+		private CompositionContainer _container;
 
-        public AppBootstrapper()
-        {
-            Initialize();
-        }
+		public AppBootstrapper()
+		{
+			Initialize();
+		}
 
-        /// <summary>
-        /// Builds the container of the shared parts (the factory, and the instance reading the data folder) and
-        /// points IoC at it: a shared part is returned as it is, any other class is created and its imports filled.
-        /// </summary>
-        public static CompositionContainer Compose(string dataPath)
-        {
-            var factory = new ModelFactory();
-            var batch = new CompositionBatch();
-            batch.AddExportedValue<IFactory>(factory);
-            batch.AddExportedValue(new UnminedInstance(factory, dataPath));
-            var container = new CompositionContainer();
-            container.Compose(batch);
+		// A shared part is returned as it is; any other class is created and its imports filled.
+		public static CompositionContainer Compose(string dataPath)
+		{
+			var factory = new ModelFactory();
+			var batch = new CompositionBatch();
+			batch.AddExportedValue<IFactory>(factory);
+			batch.AddExportedValue(new UnminedInstance(factory, dataPath));
+			var container = new CompositionContainer();
+			container.Compose(batch);
 
-            IoC.GetInstance = (service, key) => GetInstance(container, service, key);
-            IoC.GetAllInstances = service => GetAllInstances(container, service);
-            IoC.BuildUp = instance => container.SatisfyImportsOnce(instance);
-            return container;
-        }
+			IoC.GetInstance = (service, key) => GetInstance(container, service, key);
+			return container;
+		}
 
-        protected override void Configure()
-        {
-            _container = Compose(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data"));
-        }
+		protected override void Configure()
+		{
+			_container = Compose(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data"));
+		}
 
-        protected override object GetInstance(Type service, string key)
-        {
-            return GetInstance(_container, service, key);
-        }
+		protected override object GetInstance(Type service, string key)
+		{
+			return GetInstance(_container, service, key);
+		}
 
-        protected override IEnumerable<object> GetAllInstances(Type service)
-        {
-            return GetAllInstances(_container, service);
-        }
+		protected override void OnStartup(object sender, EventArgs e)
+		{
+			DisplayRootViewFor<ShellViewModel>();
+		}
 
-        protected override void BuildUp(object instance)
-        {
-            _container.SatisfyImportsOnce(instance);
-        }
-
-        protected override void OnStartup(object sender, EventArgs e)
-        {
-            DisplayRootViewFor<ShellViewModel>();
-        }
-
-        private static object GetInstance(CompositionContainer container, Type service, string key)
-        {
-            var exported = container.GetExportedValues<object>(key ?? AttributedModelServices.GetContractName(service)).FirstOrDefault();
-            if (exported != null) return exported;
-            var instance = Activator.CreateInstance(service);
-            container.SatisfyImportsOnce(instance);
-            return instance;
-        }
-
-        private static IEnumerable<object> GetAllInstances(CompositionContainer container, Type service)
-        {
-            return container.GetExportedValues<object>(AttributedModelServices.GetContractName(service));
-        }
-    }
+		private static object GetInstance(CompositionContainer container, Type service, string key)
+		{
+			var exported = container.GetExportedValues<object>(key ?? AttributedModelServices.GetContractName(service)).FirstOrDefault();
+			if (exported != null) return exported;
+			var instance = Activator.CreateInstance(service);
+			container.SatisfyImportsOnce(instance);
+			return instance;
+		}
+	}
 }

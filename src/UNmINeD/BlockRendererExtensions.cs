@@ -4,14 +4,13 @@ using Unmined.Core.Render.Satellite;
 
 namespace Unmined.WpfApp
 {
-    public static class BlockRendererExtensions
-    {
-        /// <summary>Draws the block's image into the size × size square of the bitmap at (x, y).</summary>
-        public static void Render(this IBlockRenderer renderer, WriteableBitmap bitmap, int x, int y, int size, int blockNumber, byte blockData)
-        {
-            var pixels = new int[size * size];
-            renderer.Render(pixels, size, 0, 0, size, blockNumber, blockData);
-            bitmap.WritePixels(new Int32Rect(x, y, size, size), pixels, size * 4, 0);
-        }
-    }
+	public static class BlockRendererExtensions
+	{
+		public static void Render(this IBlockRenderer renderer, WriteableBitmap bitmap, int x, int y, int size, int blockNumber, byte blockData)
+		{
+			var pixels = new int[size * size];
+			renderer.Render(pixels, size, 0, 0, size, blockNumber, blockData);
+			bitmap.WritePixels(new Int32Rect(x, y, size, size), pixels, size * 4, 0);
+		}
+	}
 }

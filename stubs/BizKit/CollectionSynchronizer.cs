@@ -7,7 +7,6 @@ using System.Linq;
 
 namespace BizKit.Data.Tools
 {
-    /// <summary>Keeps one target item per source item, in the source's order, following the source's changes.</summary>
     public class CollectionSynchronizer<TSource, TTarget>
     {
         private readonly ICollection<TSource> _source;

@@ -2,10 +2,6 @@
 
 namespace BizKit.Data.Model
 {
-    /// <summary>
-    /// Creates instances of model interfaces: every property stores its value, changes raise
-    /// PropertyChanged, and collection properties start empty and observable.
-    /// </summary>
     public interface IFactory
     {
         T Create<T>();

@@ -15,7 +15,7 @@ using Newtonsoft.Json.Linq;
 
 namespace BizKit.Data.Model
 {
-    /// <summary>Models of interfaces: a change of a property, or inside the collection or model it holds, raises PropertyChanged.</summary>
+    // Models of interfaces: a change of a property, or inside the collection or model it holds, raises PropertyChanged.
     public class ModelFactory : IFactory
     {
         private static readonly ProxyGenerator Generator = new ProxyGenerator();
@@ -161,14 +161,16 @@ namespace BizKit.Data.Model
                 _propertyChanged?.Invoke(Proxy, new PropertyChangedEventArgs(name));
             }
 
-            /// <summary>Calls changed when the collection, one of its items or the nested model changes; returns the unhook.</summary>
             private static Action Hook(object value, Action changed)
             {
                 PropertyChangedEventHandler onItemChanged = (sender, e) => changed();
                 if (value is INotifyCollectionChanged collection)
                 {
                     var items = new List<INotifyPropertyChanged>();
-                    void Unhook() => items.ForEach(item => item.PropertyChanged -= onItemChanged);
+                    void Unhook()
+                    {
+                        items.ForEach(item => item.PropertyChanged -= onItemChanged);
+                    }
                     void HookItems()
                     {
                         items = ((IEnumerable)value).OfType<INotifyPropertyChanged>().ToList();

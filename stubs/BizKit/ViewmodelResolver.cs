@@ -10,7 +10,6 @@ namespace BizKit.Wpf.AppFramework.Converters
         object Resolve(object model);
     }
 
-    /// <summary>Gives the same view model for the same model every time, created on first use.</summary>
     public class ViewmodelResolver<TModel, TViewModel> : IViewmodelResolver
     {
         private readonly Func<TModel, TViewModel> _create;

@@ -7,7 +7,6 @@ using System.Linq;
 
 namespace BizKit.Data.Tools
 {
-    /// <summary>A read-only list of one item per source item; an item is created when first read, then kept.</summary>
     public class VirtualizingCollection<TItem, TSource> : IList<TItem>, IList
     {
         private readonly IList<TSource> _source;
@@ -20,15 +19,30 @@ namespace BizKit.Data.Tools
             _create = create;
         }
 
-        public int Count => _source.Count;
+        public int Count
+        {
+            get { return _source.Count; }
+        }
 
-        public bool IsReadOnly => true;
+        public bool IsReadOnly
+        {
+            get { return true; }
+        }
 
-        bool IList.IsFixedSize => true;
+        bool IList.IsFixedSize
+        {
+            get { return true; }
+        }
 
-        object ICollection.SyncRoot => this;
+        object ICollection.SyncRoot
+        {
+            get { return this; }
+        }
 
-        bool ICollection.IsSynchronized => false;
+        bool ICollection.IsSynchronized
+        {
+            get { return false; }
+        }
 
         public TItem this[int index]
         {
@@ -38,24 +52,39 @@ namespace BizKit.Data.Tools
                     _items[index] = item = _create(_source[index]);
                 return item;
             }
-            set => throw ReadOnly();
+            set { throw ReadOnly(); }
         }
 
         object IList.this[int index]
         {
-            get => this[index];
-            set => throw ReadOnly();
+            get { return this[index]; }
+            set { throw ReadOnly(); }
         }
 
-        public int IndexOf(TItem item) => _items.Where(pair => Equals(pair.Value, item)).Select(pair => pair.Key).DefaultIfEmpty(-1).First();
+        public int IndexOf(TItem item)
+        {
+            return _items.Where(pair => Equals(pair.Value, item)).Select(pair => pair.Key).DefaultIfEmpty(-1).First();
+        }
 
-        int IList.IndexOf(object value) => value is TItem item ? IndexOf(item) : -1;
+        int IList.IndexOf(object value)
+        {
+            return value is TItem item ? IndexOf(item) : -1;
+        }
 
-        public bool Contains(TItem item) => IndexOf(item) >= 0;
+        public bool Contains(TItem item)
+        {
+            return IndexOf(item) >= 0;
+        }
 
-        bool IList.Contains(object value) => ((IList)this).IndexOf(value) >= 0;
+        bool IList.Contains(object value)
+        {
+            return ((IList)this).IndexOf(value) >= 0;
+        }
 
-        public void CopyTo(TItem[] array, int arrayIndex) => ((ICollection)this).CopyTo(array, arrayIndex);
+        public void CopyTo(TItem[] array, int arrayIndex)
+        {
+            ((ICollection)this).CopyTo(array, arrayIndex);
+        }
 
         void ICollection.CopyTo(Array array, int index)
         {
@@ -69,28 +98,64 @@ namespace BizKit.Data.Tools
                 yield return this[i];
         }
 
-        IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
+        IEnumerator IEnumerable.GetEnumerator()
+        {
+            return GetEnumerator();
+        }
 
-        void ICollection<TItem>.Add(TItem item) => throw ReadOnly();
+        void ICollection<TItem>.Add(TItem item)
+        {
+            throw ReadOnly();
+        }
 
-        int IList.Add(object value) => throw ReadOnly();
+        int IList.Add(object value)
+        {
+            throw ReadOnly();
+        }
 
-        void IList<TItem>.Insert(int index, TItem item) => throw ReadOnly();
+        void IList<TItem>.Insert(int index, TItem item)
+        {
+            throw ReadOnly();
+        }
 
-        void IList.Insert(int index, object value) => throw ReadOnly();
+        void IList.Insert(int index, object value)
+        {
+            throw ReadOnly();
+        }
 
-        bool ICollection<TItem>.Remove(TItem item) => throw ReadOnly();
+        bool ICollection<TItem>.Remove(TItem item)
+        {
+            throw ReadOnly();
+        }
 
-        void IList.Remove(object value) => throw ReadOnly();
+        void IList.Remove(object value)
+        {
+            throw ReadOnly();
+        }
 
-        void IList<TItem>.RemoveAt(int index) => throw ReadOnly();
+        void IList<TItem>.RemoveAt(int index)
+        {
+            throw ReadOnly();
+        }
 
-        void IList.RemoveAt(int index) => throw ReadOnly();
+        void IList.RemoveAt(int index)
+        {
+            throw ReadOnly();
+        }
 
-        void ICollection<TItem>.Clear() => throw ReadOnly();
+        void ICollection<TItem>.Clear()
+        {
+            throw ReadOnly();
+        }
 
-        void IList.Clear() => throw ReadOnly();
+        void IList.Clear()
+        {
+            throw ReadOnly();
+        }
 
-        private static NotSupportedException ReadOnly() => new NotSupportedException("The collection is read-only.");
+        private static NotSupportedException ReadOnly()
+        {
+            return new NotSupportedException("The collection is read-only.");
+        }
     }
 }

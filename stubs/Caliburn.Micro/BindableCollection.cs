@@ -11,8 +11,6 @@ namespace Caliburn.Micro
     public interface IObservableCollection<T> : IList<T>, INotifyPropertyChanged, INotifyCollectionChanged
     {
         void AddRange(IEnumerable<T> items);
-
-        void RemoveRange(IEnumerable<T> items);
     }
 
     public class BindableCollection<T> : ObservableCollection<T>, IObservableCollection<T>
@@ -30,12 +28,6 @@ namespace Caliburn.Micro
         {
             foreach (var item in items.ToList())
                 Add(item);
-        }
-
-        public void RemoveRange(IEnumerable<T> items)
-        {
-            foreach (var item in items.ToList())
-                Remove(item);
         }
     }
 }

@@ -8,27 +8,9 @@ namespace Caliburn.Micro
     {
         public abstract void ActivateItem(T item);
 
-        public abstract void DeactivateItem(T item, bool close);
-
         protected virtual T EnsureItem(T newItem)
         {
-            if (newItem is IChild child && child.Parent != this)
-                child.Parent = this;
             return newItem;
-        }
-
-        /// <summary>Items of a collection conductor: an added item gets this conductor as Parent, a removed one none.</summary>
-        protected IObservableCollection<T> CreateItems()
-        {
-            var items = new BindableCollection<T>();
-            items.CollectionChanged += (sender, e) =>
-            {
-                foreach (var child in (e.OldItems ?? new T[0]).OfType<IChild>())
-                    child.Parent = null;
-                foreach (var child in (e.NewItems ?? new T[0]).OfType<IChild>())
-                    child.Parent = this;
-            };
-            return items;
         }
 
         protected static void TryActivate(object item)
@@ -48,8 +30,8 @@ namespace Caliburn.Micro
 
         public T ActiveItem
         {
-            get => _activeItem;
-            set => ActivateItem(value);
+            get { return _activeItem; }
+            set { ActivateItem(value); }
         }
 
         protected void ChangeActiveItem(T newItem, bool closePrevious)
@@ -65,7 +47,7 @@ namespace Caliburn.Micro
             if (IsActive)
                 TryActivate(newItem);
             _activeItem = newItem;
-            NotifyOfPropertyChange(nameof(ActiveItem));
+            NotifyOfPropertyChange(() => ActiveItem);
         }
 
         protected override void OnActivate()
@@ -74,18 +56,11 @@ namespace Caliburn.Micro
         }
     }
 
-    /// <summary>Conducts one item at a time: the previous item is closed.</summary>
     public class Conductor<T> : ConductorBaseWithActiveItem<T> where T : class
     {
         public override void ActivateItem(T item)
         {
             ChangeActiveItem(item, true);
-        }
-
-        public override void DeactivateItem(T item, bool close)
-        {
-            if (item != null && item.Equals(ActiveItem))
-                ChangeActiveItem(null, close);
         }
 
         protected override void OnDeactivate(bool close)
@@ -95,44 +70,25 @@ namespace Caliburn.Micro
 
         public static class Collection
         {
-            /// <summary>Keeps its items open; one of them is active.</summary>
             public class OneActive : ConductorBaseWithActiveItem<T>
             {
-                public OneActive()
-                {
-                    Items = CreateItems();
-                }
+                private readonly IObservableCollection<T> _items = new BindableCollection<T>();
 
-                public IObservableCollection<T> Items { get; }
+                public IObservableCollection<T> Items
+                {
+                    get { return _items; }
+                }
 
                 public override void ActivateItem(T item)
                 {
                     ChangeActiveItem(item, false);
                 }
 
-                /// <summary>Closing removes the item; when it was active, the item before it (else the one after) is activated.</summary>
-                public override void DeactivateItem(T item, bool close)
-                {
-                    if (item == null)
-                        return;
-                    if (close && item.Equals(ActiveItem))
-                    {
-                        var index = Items.IndexOf(item);
-                        ChangeActiveItem(index > 0 ? Items[index - 1] : Items.Count > 1 ? Items[1] : null, true);
-                    }
-                    else
-                    {
-                        TryDeactivate(item, close);
-                    }
-                    if (close)
-                        Items.Remove(item);
-                }
-
                 protected override T EnsureItem(T newItem)
                 {
                     if (newItem != null && !Items.Contains(newItem))
                         Items.Add(newItem);
-                    return base.EnsureItem(newItem);
+                    return newItem;
                 }
 
                 protected override void OnDeactivate(bool close)
@@ -148,39 +104,23 @@ namespace Caliburn.Micro
                 }
             }
 
-            /// <summary>Keeps all its items active while it is active.</summary>
             public class AllActive : ConductorBase<T>
             {
-                public AllActive()
-                {
-                    Items = CreateItems();
-                }
+                private readonly IObservableCollection<T> _items = new BindableCollection<T>();
 
-                public IObservableCollection<T> Items { get; }
+                public IObservableCollection<T> Items
+                {
+                    get { return _items; }
+                }
 
                 public override void ActivateItem(T item)
                 {
                     if (item == null)
                         return;
-                    item = EnsureItem(item);
+                    if (!Items.Contains(item))
+                        Items.Add(item);
                     if (IsActive)
                         TryActivate(item);
-                }
-
-                public override void DeactivateItem(T item, bool close)
-                {
-                    if (item == null)
-                        return;
-                    TryDeactivate(item, close);
-                    if (close)
-                        Items.Remove(item);
-                }
-
-                protected override T EnsureItem(T newItem)
-                {
-                    if (!Items.Contains(newItem))
-                        Items.Add(newItem);
-                    return base.EnsureItem(newItem);
                 }
 
                 protected override void OnActivate()

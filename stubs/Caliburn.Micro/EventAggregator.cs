@@ -24,13 +24,6 @@ namespace Caliburn.Micro
             }
         }
 
-        public void Unsubscribe(object subscriber)
-        {
-            lock (_subscribers)
-                _subscribers.RemoveAll(reference => reference.Target == subscriber || !reference.IsAlive);
-        }
-
-        /// <summary>Calls Handle of every IHandle&lt;T&gt; of every subscriber where T is the message's type or a base of it.</summary>
         public void PublishOnCurrentThread(object message)
         {
             object[] subscribers;
@@ -45,7 +38,7 @@ namespace Caliburn.Micro
                     && type.GetGenericTypeDefinition() == typeof(IHandle<>)
                     && type.GetGenericArguments()[0].IsInstanceOfType(message));
                 foreach (var handler in handlers)
-                    handler.GetMethod(nameof(IHandle<object>.Handle)).Invoke(subscriber, new[] { message });
+                    handler.GetMethod("Handle").Invoke(subscriber, new[] { message });
             }
         }
     }

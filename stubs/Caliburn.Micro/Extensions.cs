@@ -7,7 +7,6 @@ namespace Caliburn.Micro
 {
     public static class ScreenExtensions
     {
-        /// <summary>The child is activated with the parent and deactivated (or closed) with it; the parent holds it weakly.</summary>
         public static void ConductWith<TChild, TParent>(this TChild child, TParent parent)
             where TChild : IActivate, IDeactivate
             where TParent : IActivate, IDeactivate

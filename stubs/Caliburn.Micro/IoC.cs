@@ -1,7 +1,6 @@
 // Replaces the outside library Caliburn.Micro (not served by any package registry): the service locator and design mode.
 
 using System;
-using System.Collections.Generic;
 using System.ComponentModel;
 
 namespace Caliburn.Micro
@@ -9,10 +8,6 @@ namespace Caliburn.Micro
     public static class IoC
     {
         public static Func<Type, string, object> GetInstance = (service, key) => throw new InvalidOperationException("IoC is not initialized.");
-
-        public static Func<Type, IEnumerable<object>> GetAllInstances = service => throw new InvalidOperationException("IoC is not initialized.");
-
-        public static Action<object> BuildUp = instance => throw new InvalidOperationException("IoC is not initialized.");
 
         public static T Get<T>(string key = null)
         {
@@ -22,6 +17,9 @@ namespace Caliburn.Micro
 
     public static class Execute
     {
-        public static bool InDesignMode => LicenseManager.UsageMode == LicenseUsageMode.Designtime;
+        public static bool InDesignMode
+        {
+            get { return LicenseManager.UsageMode == LicenseUsageMode.Designtime; }
+        }
     }
 }

@@ -1,9 +1,7 @@
 // Replaces the outside library Caliburn.Micro (not served by any package registry): screens and their life cycle.
 
 using System;
-using System.Collections.Generic;
 using System.ComponentModel;
-using System.Runtime.CompilerServices;
 
 namespace Caliburn.Micro
 {
@@ -28,11 +26,6 @@ namespace Caliburn.Micro
         public bool WasClosed { get; set; }
     }
 
-    public interface IChild
-    {
-        object Parent { get; set; }
-    }
-
     public interface IHaveDisplayName
     {
         string DisplayName { get; set; }
@@ -42,31 +35,26 @@ namespace Caliburn.Micro
     {
     }
 
-    /// <summary>A model that keeps the views attached to it, one per context.</summary>
     public class ViewAware : PropertyChangedBase
     {
-        private static readonly object DefaultContext = new object();
+        private object _view;
 
-        protected IDictionary<object, object> Views { get; } = new Dictionary<object, object>();
-
-        public void AttachView(object view, object context = null)
+        public void AttachView(object view)
         {
-            Views[context ?? DefaultContext] = view;
+            _view = view;
         }
 
-        public object GetView(object context = null)
+        public object GetView()
         {
-            Views.TryGetValue(context ?? DefaultContext, out var view);
-            return view;
+            return _view;
         }
     }
 
-    public class Screen : ViewAware, IScreen, IChild
+    public class Screen : ViewAware, IScreen
     {
         private string _displayName;
         private bool _isActive;
         private bool _isInitialized;
-        private object _parent;
 
         public Screen()
         {
@@ -79,26 +67,32 @@ namespace Caliburn.Micro
 
         public string DisplayName
         {
-            get => _displayName;
-            set => Set(ref _displayName, value);
+            get { return _displayName; }
+            set
+            {
+                _displayName = value;
+                NotifyOfPropertyChange(() => DisplayName);
+            }
         }
 
         public bool IsActive
         {
-            get => _isActive;
-            private set => Set(ref _isActive, value);
+            get { return _isActive; }
+            private set
+            {
+                _isActive = value;
+                NotifyOfPropertyChange(() => IsActive);
+            }
         }
 
         public bool IsInitialized
         {
-            get => _isInitialized;
-            private set => Set(ref _isInitialized, value);
-        }
-
-        public object Parent
-        {
-            get => _parent;
-            set => Set(ref _parent, value);
+            get { return _isInitialized; }
+            private set
+            {
+                _isInitialized = value;
+                NotifyOfPropertyChange(() => IsInitialized);
+            }
         }
 
         void IActivate.Activate()
@@ -123,7 +117,7 @@ namespace Caliburn.Micro
             OnDeactivate(close);
             Deactivated?.Invoke(this, new DeactivationEventArgs { WasClosed = close });
             if (close)
-                Views.Clear();
+                AttachView(null);
         }
 
         protected virtual void OnInitialize()
@@ -136,12 +130,6 @@ namespace Caliburn.Micro
 
         protected virtual void OnDeactivate(bool close)
         {
-        }
-
-        private void Set<TValue>(ref TValue field, TValue value, [CallerMemberName] string propertyName = null)
-        {
-            field = value;
-            NotifyOfPropertyChange(propertyName);
         }
     }
 }

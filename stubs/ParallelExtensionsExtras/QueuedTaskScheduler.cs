@@ -6,8 +6,7 @@ using System.Linq;
 
 namespace System.Threading.Tasks.Schedulers
 {
-    /// <summary>Runs the queued tasks in order of queueing on threads of its own.</summary>
-    public sealed class QueuedTaskScheduler : TaskScheduler, IDisposable
+    public sealed class QueuedTaskScheduler : TaskScheduler
     {
         private readonly BlockingCollection<Task> _tasks = new BlockingCollection<Task>();
         private readonly Thread[] _threads;
@@ -24,11 +23,9 @@ namespace System.Threading.Tasks.Schedulers
                 thread.Start();
         }
 
-        public override int MaximumConcurrencyLevel => _threads.Length;
-
-        public void Dispose()
+        public override int MaximumConcurrencyLevel
         {
-            _tasks.CompleteAdding();
+            get { return _threads.Length; }
         }
 
         protected override void QueueTask(Task task)

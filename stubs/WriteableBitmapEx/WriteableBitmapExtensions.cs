@@ -6,7 +6,6 @@ namespace System.Windows.Media.Imaging
 {
     public static class WriteableBitmapExtensions
     {
-        /// <summary>Sets a pixel to an ARGB colour, written premultiplied.</summary>
         public static void SetPixel(this WriteableBitmap bmp, int x, int y, int color)
         {
             bmp.Lock();
@@ -15,7 +14,6 @@ namespace System.Windows.Media.Imaging
             bmp.Unlock();
         }
 
-        /// <summary>Draws a line from (x1, y1) to (x2, y2), both ends included (Bresenham).</summary>
         public static void DrawLine(this WriteableBitmap bmp, int x1, int y1, int x2, int y2, Color color)
         {
             var pixel = Premultiply(color.A, color.R, color.G, color.B);

@@ -16,14 +16,10 @@ using Unmined.WpfControls.Map.Model;
 
 namespace Unmined.WpfControls.Map
 {
-    /// <summary>
-    /// Shows a map: draws its visible layers, pans on drag, zooms on the wheel, and sets the map's focus location
-    /// from the mouse and its click location from a click.
-    /// </summary>
     public class MapControl : FrameworkElement
     {
         public static readonly DependencyProperty MapProperty = DependencyProperty.Register(
-            nameof(Map), typeof(IMap), typeof(MapControl), new PropertyMetadata(null, OnMapChanged));
+            "Map", typeof(IMap), typeof(MapControl), new PropertyMetadata(null, OnMapChanged));
 
         private const int MaxCachedTiles = 1024;
 
@@ -136,7 +132,7 @@ namespace Unmined.WpfControls.Map
 
         private void MapOnPropertyChanged(object sender, PropertyChangedEventArgs e)
         {
-            if (e.PropertyName == nameof(IMap.ContentViewport)) InvalidateVisual();
+            if (e.PropertyName == "ContentViewport") InvalidateVisual();
         }
 
         private void LayersOnCollectionChanged(object sender, NotifyCollectionChangedEventArgs e)

@@ -1,7 +1,6 @@
 // Replaces the outside library Caliburn.Micro (not served by any package registry): the start of a WPF application.
 
 using System;
-using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Data;
 
@@ -12,11 +11,8 @@ namespace Caliburn.Micro
         protected void Initialize()
         {
             Application.Current.Startup += OnStartup;
-            Application.Current.Exit += OnExit;
             Configure();
             IoC.GetInstance = GetInstance;
-            IoC.GetAllInstances = GetAllInstances;
-            IoC.BuildUp = BuildUp;
         }
 
         protected virtual void Configure()
@@ -28,24 +24,10 @@ namespace Caliburn.Micro
             return Activator.CreateInstance(service);
         }
 
-        protected virtual IEnumerable<object> GetAllInstances(Type service)
-        {
-            return new[] { Activator.CreateInstance(service) };
-        }
-
-        protected virtual void BuildUp(object instance)
-        {
-        }
-
         protected virtual void OnStartup(object sender, EventArgs e)
         {
         }
 
-        protected virtual void OnExit(object sender, EventArgs e)
-        {
-        }
-
-        /// <summary>Shows the view of the model as the main window; the model is active until the window closes.</summary>
         protected void DisplayRootViewFor<TViewModel>()
         {
             var model = IoC.GetInstance(typeof(TViewModel), null);
@@ -53,7 +35,7 @@ namespace Caliburn.Micro
             ViewModelBinder.Bind(model, view);
             var window = view as Window ?? new Window { Content = view, DataContext = model, SizeToContent = SizeToContent.WidthAndHeight };
             if (model is IHaveDisplayName && !BindingOperations.IsDataBound(window, Window.TitleProperty))
-                window.SetBinding(Window.TitleProperty, new Binding(nameof(IHaveDisplayName.DisplayName)) { Mode = BindingMode.OneWay });
+                window.SetBinding(Window.TitleProperty, new Binding("DisplayName") { Mode = BindingMode.OneWay });
             (model as IActivate)?.Activate();
             window.Closed += (sender, e) => (model as IDeactivate)?.Deactivate(true);
             Application.Current.MainWindow = window;

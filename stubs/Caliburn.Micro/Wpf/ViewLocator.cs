@@ -7,15 +7,11 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Data;
-using System.Windows.Markup;
-
-[assembly: XmlnsDefinition("http://www.caliburnproject.org", "Caliburn.Micro")]
 
 namespace Caliburn.Micro
 {
     public static class ViewLocator
     {
-        /// <summary>The view attached to the model, else a new XView for a model XViewModel (same namespace and assembly).</summary>
         public static UIElement LocateForModel(object model)
         {
             if ((model as ViewAware)?.GetView() is UIElement attached && !(attached is Window))
@@ -33,10 +29,7 @@ namespace Caliburn.Micro
 
     public static class ViewModelBinder
     {
-        /// <summary>
-        /// A button named X calls the model's method X(), enabled by its property CanX when there is one; the search
-        /// stops at elements bound to a model of their own.
-        /// </summary>
+        // A button named X calls the model's method X(), enabled by its property CanX; the search stops at elements bound to a model of their own.
         public static void Bind(object model, DependencyObject view)
         {
             if (view is FrameworkElement element)
@@ -70,7 +63,6 @@ namespace Caliburn.Micro
 
     public static class View
     {
-        /// <summary>Set on a ContentControl: its content becomes the bound view of the model.</summary>
         public static readonly DependencyProperty ModelProperty = DependencyProperty.RegisterAttached(
             "Model", typeof(object), typeof(View), new PropertyMetadata(null, OnModelChanged));
 

@@ -3,9 +3,6 @@ using System.Windows;
 
 namespace Unmined.WpfControls.Map.Infrastructure
 {
-    /// <summary>
-    /// What a viewport of a given size shows when centred on a content location at a zoom level.
-    /// </summary>
     public struct ContentViewport
     {
         private readonly Size _viewportSize;
@@ -21,21 +18,38 @@ namespace Unmined.WpfControls.Map.Infrastructure
 
         public int ZoomLevel { get; }
 
-        /// <summary>Pixels per content unit.</summary>
-        public double Scale => Math.Pow(2, ZoomLevel);
+        public double Scale
+        {
+            get { return Math.Pow(2, ZoomLevel); }
+        }
 
-        public Rect ViewportRect => _viewportSize.IsEmpty ? Rect.Empty : new Rect(_viewportSize);
+        public Rect ViewportRect
+        {
+            get { return _viewportSize.IsEmpty ? Rect.Empty : new Rect(_viewportSize); }
+        }
 
-        public Rect ContentRect => _viewportSize.IsEmpty
-            ? Rect.Empty
-            : new Rect(ViewportToContent(new Point(0, 0)), ViewportToContent(new Point(_viewportSize.Width, _viewportSize.Height)));
+        public Rect ContentRect
+        {
+            get
+            {
+                return _viewportSize.IsEmpty
+                    ? Rect.Empty
+                    : new Rect(ViewportToContent(new Point(0, 0)), ViewportToContent(new Point(_viewportSize.Width, _viewportSize.Height)));
+            }
+        }
 
-        public Point ViewportToContent(Point point) => new Point(
-            ContentLocation.X + (point.X - _viewportSize.Width / 2) / Scale,
-            ContentLocation.Y + (point.Y - _viewportSize.Height / 2) / Scale);
+        public Point ViewportToContent(Point point)
+        {
+            return new Point(
+                ContentLocation.X + (point.X - _viewportSize.Width / 2) / Scale,
+                ContentLocation.Y + (point.Y - _viewportSize.Height / 2) / Scale);
+        }
 
-        public Point ContentToViewport(Point point) => new Point(
-            (point.X - ContentLocation.X) * Scale + _viewportSize.Width / 2,
-            (point.Y - ContentLocation.Y) * Scale + _viewportSize.Height / 2);
+        public Point ContentToViewport(Point point)
+        {
+            return new Point(
+                (point.X - ContentLocation.X) * Scale + _viewportSize.Width / 2,
+                (point.Y - ContentLocation.Y) * Scale + _viewportSize.Height / 2);
+        }
     }
 }

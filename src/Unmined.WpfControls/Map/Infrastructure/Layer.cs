@@ -1,17 +1,11 @@
-using System.ComponentModel;
 using System.Windows;
+using Caliburn.Micro;
 
 namespace Unmined.WpfControls.Map.Infrastructure
 {
-    /// <summary>
-    /// A layer of a map. The map activates a layer when it is added and deactivates it when it is removed,
-    /// and tells its active layers about each change of its properties.
-    /// </summary>
-    public abstract class Layer : INotifyPropertyChanged
+    public abstract class Layer : PropertyChangedBase
     {
         private bool _visible = true;
-
-        public event PropertyChangedEventHandler PropertyChanged;
 
         public bool IsActive { get; private set; }
 
@@ -22,11 +16,10 @@ namespace Unmined.WpfControls.Map.Infrastructure
             {
                 if (value == _visible) return;
                 _visible = value;
-                PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(Visible)));
+                NotifyOfPropertyChange(() => Visible);
             }
         }
 
-        /// <summary>The content the layer can draw; Rect.Empty when it is not bounded.</summary>
         public Rect ContentBounds { get; protected set; } = Rect.Empty;
 
         public virtual void Activate(IMap map)
@@ -44,9 +37,6 @@ namespace Unmined.WpfControls.Map.Infrastructure
         }
     }
 
-    /// <summary>
-    /// A layer drawn as square tiles of its tile source.
-    /// </summary>
     public abstract class TileLayer : Layer
     {
         protected TileLayer(TileSource tileSource)
@@ -57,9 +47,6 @@ namespace Unmined.WpfControls.Map.Infrastructure
         public TileSource TileSource { get; }
     }
 
-    /// <summary>
-    /// A tile layer whose tiles are images.
-    /// </summary>
     public class ImageTileLayer : TileLayer
     {
         public ImageTileLayer(TileSource tileSource)

@@ -5,14 +5,10 @@ using System.Windows.Media.Imaging;
 
 namespace Unmined.WpfControls.Map.Model
 {
-    /// <summary>
-    /// Checkered images that show where an image is transparent.
-    /// </summary>
     public static class CheckerBitmaps
     {
         private static readonly Dictionary<int, ImageSource> Bitmaps = new Dictionary<int, ImageSource>();
 
-        /// <summary>A frozen bitmap of size × size pixels, checkered in squares of squareSize pixels.</summary>
         public static ImageSource GetBitmap(int size, int squareSize)
         {
             lock (Bitmaps)

@@ -1,14 +1,14 @@
 using System;
 using System.Collections.Specialized;
 using System.Collections.ObjectModel;
-using System.ComponentModel;
 using System.Linq;
 using System.Windows;
+using Caliburn.Micro;
 using Unmined.WpfControls.Map.Infrastructure;
 
 namespace Unmined.WpfControls.Map.Model
 {
-    public class Map : IMap
+    public class Map : PropertyChangedBase, IMap
     {
         private Point _clickContentLocation;
         private Point _contentLocation;
@@ -24,11 +24,12 @@ namespace Unmined.WpfControls.Map.Model
             Layers.CollectionChanged += LayersOnCollectionChanged;
         }
 
-        public event PropertyChangedEventHandler PropertyChanged;
-
         public ObservableCollection<Layer> Layers { get; }
 
-        public ContentViewport ContentViewport => new ContentViewport(ContentLocation, ZoomLevel, ViewportSize);
+        public ContentViewport ContentViewport
+        {
+            get { return new ContentViewport(ContentLocation, ZoomLevel, ViewportSize); }
+        }
 
         public Point ContentLocation
         {
@@ -37,8 +38,8 @@ namespace Unmined.WpfControls.Map.Model
             {
                 if (value == _contentLocation) return;
                 _contentLocation = value;
-                NotifyOfPropertyChange(nameof(ContentLocation));
-                NotifyOfPropertyChange(nameof(ContentViewport));
+                NotifyOfPropertyChange(() => ContentLocation);
+                NotifyOfPropertyChange(() => ContentViewport);
             }
         }
 
@@ -50,8 +51,8 @@ namespace Unmined.WpfControls.Map.Model
                 value = Math.Max(MinZoomLevel, Math.Min(MaxZoomLevel, value));
                 if (value == _zoomLevel) return;
                 _zoomLevel = value;
-                NotifyOfPropertyChange(nameof(ZoomLevel));
-                NotifyOfPropertyChange(nameof(ContentViewport));
+                NotifyOfPropertyChange(() => ZoomLevel);
+                NotifyOfPropertyChange(() => ContentViewport);
             }
         }
 
@@ -62,7 +63,7 @@ namespace Unmined.WpfControls.Map.Model
             {
                 if (value == _minZoomLevel) return;
                 _minZoomLevel = value;
-                NotifyOfPropertyChange(nameof(MinZoomLevel));
+                NotifyOfPropertyChange(() => MinZoomLevel);
                 ZoomLevel = ZoomLevel;
             }
         }
@@ -74,7 +75,7 @@ namespace Unmined.WpfControls.Map.Model
             {
                 if (value == _maxZoomLevel) return;
                 _maxZoomLevel = value;
-                NotifyOfPropertyChange(nameof(MaxZoomLevel));
+                NotifyOfPropertyChange(() => MaxZoomLevel);
                 ZoomLevel = ZoomLevel;
             }
         }
@@ -86,8 +87,8 @@ namespace Unmined.WpfControls.Map.Model
             {
                 if (value == _viewportSize) return;
                 _viewportSize = value;
-                NotifyOfPropertyChange(nameof(ViewportSize));
-                NotifyOfPropertyChange(nameof(ContentViewport));
+                NotifyOfPropertyChange(() => ViewportSize);
+                NotifyOfPropertyChange(() => ContentViewport);
             }
         }
 
@@ -98,7 +99,7 @@ namespace Unmined.WpfControls.Map.Model
             {
                 if (value == _focusContentLocation) return;
                 _focusContentLocation = value;
-                NotifyOfPropertyChange(nameof(FocusContentLocation));
+                NotifyOfPropertyChange(() => FocusContentLocation);
             }
         }
 
@@ -108,13 +109,13 @@ namespace Unmined.WpfControls.Map.Model
             set
             {
                 _clickContentLocation = value;
-                NotifyOfPropertyChange(nameof(ClickContentLocation));
+                NotifyOfPropertyChange(() => ClickContentLocation);
             }
         }
 
-        private void NotifyOfPropertyChange(string propertyName)
+        public override void NotifyOfPropertyChange(string propertyName = null)
         {
-            PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
+            base.NotifyOfPropertyChange(propertyName);
             foreach (var layer in Layers.Where(layer => layer.IsActive).ToList())
                 layer.MapPropertyChange(this, propertyName);
         }

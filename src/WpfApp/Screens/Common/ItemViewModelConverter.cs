@@ -5,9 +5,7 @@ using BizKit.Wpf.AppFramework.Converters;
 
 namespace Unmined.WpfApp.Screens.Common
 {
-    /// <summary>
-    /// Gives the view model of a list item: the values are the item and the list's view model resolver.
-    /// </summary>
+    // The values are the item and the list's view model resolver.
     public class ItemViewModelConverter : IMultiValueConverter
     {
         public object Convert(object[] values, Type targetType, object parameter, CultureInfo culture)

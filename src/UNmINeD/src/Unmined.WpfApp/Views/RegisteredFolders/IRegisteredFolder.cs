@@ -1,0 +1,8 @@
+namespace Unmined.WpfApp.Views
+{
+    public interface IRegisteredFolder
+    {
+        string DisplayName { get; set; }
+        string PathName { get; set; }
+    }
+}
