@@ -5,12 +5,8 @@ using System.Linq;
 
 namespace Unmined.Core
 {
-    /// <summary>
-    /// The user's Minecraft installation, in the application data folder.
-    /// </summary>
     public static class MinecraftInstallation
     {
-        /// <summary>The game's jar files, relative to the application data folder, newest version first.</summary>
         public static IEnumerable<string> GetJarFiles()
         {
             var appData = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData);

@@ -2,7 +2,7 @@ using System;
 
 namespace Unmined.Common.Graphics
 {
-    /// <summary>A colour as hue (degrees, 0-360), saturation and lightness (0-1).</summary>
+    // Hue in degrees (0-360), saturation and lightness 0-1.
     public struct HslColor
     {
         public HslColor(double hue, double saturation, double lightness)
@@ -16,7 +16,10 @@ namespace Unmined.Common.Graphics
         public double Saturation { get; }
         public double Lightness { get; }
 
-        public RgbColor ToRgb() => HslColorConverter.ToRgb(this);
+        public RgbColor ToRgb()
+        {
+            return HslColorConverter.ToRgb(this);
+        }
     }
 
     public static class HslColorConverter
@@ -40,6 +43,9 @@ namespace Unmined.Common.Graphics
             return new RgbColor(ToByte(r + m), ToByte(g + m), ToByte(b + m));
         }
 
-        private static int ToByte(double value) => (int)Math.Round(value * 255);
+        private static int ToByte(double value)
+        {
+            return (int)Math.Round(value * 255);
+        }
     }
 }

@@ -12,11 +12,6 @@ using Unmined.Minecraft.World;
 
 namespace Unmined.Core.Export
 {
-    /// <summary>
-    /// Writes the map as JPEG tiles of <see cref="TileSize"/> pixels for each zoom level, at
-    /// <c>tiles/zoom.{z}/{x}/tile.{x}.{y}.jpg</c> under the output path; tile (x, y) at zoom z covers the blocks
-    /// from (x, y) × 256 / 2^z.
-    /// </summary>
     public class MapTileGenerator
     {
         public const int TileSize = 256;
@@ -33,7 +28,6 @@ namespace Unmined.Core.Export
             });
         }
 
-        /// <summary>Raised after each tile with the number of tiles written.</summary>
         public event EventHandler<int> Progress;
 
         public int ProgressMax { get; }

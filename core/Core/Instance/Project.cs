@@ -3,9 +3,6 @@ using Unmined.Minecraft.World;
 
 namespace Unmined.Core.Instance
 {
-    /// <summary>
-    /// An open world and its dimensions.
-    /// </summary>
     public class Project
     {
         private readonly Dictionary<string, ProjectDimension> _dimensions = new Dictionary<string, ProjectDimension>();
@@ -20,7 +17,6 @@ namespace Unmined.Core.Instance
 
         public World World { get; }
 
-        /// <summary>The dimension of the given id, made once.</summary>
         public ProjectDimension GetDimension(string dimensionId)
         {
             lock (_dimensions)

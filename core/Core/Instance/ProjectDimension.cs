@@ -5,9 +5,6 @@ using Unmined.Minecraft.World;
 
 namespace Unmined.Core.Instance
 {
-    /// <summary>
-    /// A dimension of an open world with its chunk source and db store.
-    /// </summary>
     public class ProjectDimension
     {
         public ProjectDimension(Project project, string dimensionId)
@@ -36,10 +33,8 @@ namespace Unmined.Core.Instance
 
         public IBlockInfoDictionary BlockInfoDictionary { get; }
 
-        /// <summary>A slice store of the dimension (older screens).</summary>
         public SliceStore SliceStore { get; }
 
-        /// <summary>Slicer settings of the dimension (older screens).</summary>
         public ISlicerSettings SliceOptions { get; }
     }
 }

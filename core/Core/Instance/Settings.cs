@@ -3,7 +3,6 @@ using System.ComponentModel;
 
 namespace Unmined.Core.Instance
 {
-    /// <summary>Where the map is cut: created through the factory.</summary>
     public interface ISlicerSettings : INotifyPropertyChanged
     {
         int MaxY { get; set; }
@@ -11,7 +10,6 @@ namespace Unmined.Core.Instance
         bool UseUndergroundXRay { get; set; }
     }
 
-    /// <summary>How the map is drawn: created through the factory.</summary>
     public interface IRendererSettings : INotifyPropertyChanged
     {
         bool HighlightMode { get; set; }
@@ -21,7 +19,6 @@ namespace Unmined.Core.Instance
         bool DarkUnderground { get; set; }
     }
 
-    /// <summary>The block filter: blocks matched by an enabled item are hidden while the filter is enabled.</summary>
     public interface IBlockFilterOptions : INotifyPropertyChanged
     {
         bool IsEnabled { get; set; }
@@ -29,7 +26,7 @@ namespace Unmined.Core.Instance
         ICollection<IBlockFilterItem> Items { get; set; }
     }
 
-    /// <summary>One block filter: each line of the filter text is a block id or a #tag.</summary>
+    // Each line of the filter text is a block id or a #tag.
     public interface IBlockFilterItem : INotifyPropertyChanged
     {
         string DisplayName { get; set; }

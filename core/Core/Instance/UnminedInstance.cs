@@ -9,12 +9,8 @@ using Unmined.Core.Stylesheets;
 
 namespace Unmined.Core.Instance
 {
-    /// <summary>
-    /// What the whole program shares: the factory, the block dictionary, the metapack and stylesheet stores.
-    /// </summary>
     public class UnminedInstance
     {
-        /// <param name="dataPath">The data folder: BlockIds.txt, Metapacks/, Stylesheets/.</param>
         public UnminedInstance(IFactory factory, string dataPath)
         {
             Factory = factory;

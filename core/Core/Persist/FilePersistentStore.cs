@@ -8,7 +8,6 @@ using BizKit.Data.Model;
 
 namespace Unmined.Core.Persist
 {
-    /// <summary>Reads every *.json file of a folder through the factory; files that do not parse are skipped.</summary>
     public class FilePersistentStore<T> : IFilePersistentStore<T> where T : class
     {
         private readonly IFactory _factory;
@@ -22,7 +21,10 @@ namespace Unmined.Core.Persist
             Refresh();
         }
 
-        public IEnumerable<IFilePersistentEntity<T>> Items => _items;
+        public IEnumerable<IFilePersistentEntity<T>> Items
+        {
+            get { return _items; }
+        }
 
         public void Refresh()
         {
@@ -89,14 +91,14 @@ namespace Unmined.Core.Persist
                 {
                     if (value == _isEnabled) return;
                     _isEnabled = value;
-                    PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(IsEnabled)));
+                    PropertyChanged?.Invoke(this, new PropertyChangedEventArgs("IsEnabled"));
                 }
             }
 
             public void SetEntity(T entity)
             {
                 Entity = entity;
-                PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(Entity)));
+                PropertyChanged?.Invoke(this, new PropertyChangedEventArgs("Entity"));
             }
         }
     }

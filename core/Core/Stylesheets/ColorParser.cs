@@ -5,7 +5,6 @@ namespace Unmined.Core.Stylesheets
 {
     public static class ColorParser
     {
-        /// <summary>Parses "#rrggbb" and "#rgb"; false for anything else.</summary>
         public static bool TryParse(string text, out RgbColor color)
         {
             color = default(RgbColor);

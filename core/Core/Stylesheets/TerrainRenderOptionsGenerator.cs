@@ -9,10 +9,6 @@ using Unmined.Core.Render.Terrain;
 
 namespace Unmined.Core.Stylesheets
 {
-    /// <summary>
-    /// Builds the block colours of the terrain renderer from stylesheets: a block takes the colour of the item that
-    /// names its id, else of the item that names its most specific tag (#a.b matches the tags #a.b and #a.b.c...).
-    /// </summary>
     public class TerrainRenderOptionsGenerator
     {
         private static readonly RgbColor UncoveredColor = new RgbColor(128, 128, 128);
@@ -21,14 +17,12 @@ namespace Unmined.Core.Stylesheets
         private readonly IRendererSettings _rendererSettings;
         private List<ITerrainStylesheet> _stylesheets = new List<ITerrainStylesheet>();
 
-        /// <summary>The factory is not needed to build the options.</summary>
         public TerrainRenderOptionsGenerator(IBlockInfoDictionary blockInfoDictionary, IFactory factory, IRendererSettings rendererSettings)
         {
             _blockInfoDictionary = blockInfoDictionary;
             _rendererSettings = rendererSettings;
         }
 
-        /// <summary>The stylesheets to use; a later one overrides the items and colours of earlier ones.</summary>
         public void WithStyleSheets(IEnumerable<ITerrainStylesheet> stylesheets)
         {
             _stylesheets = stylesheets.ToList();
@@ -76,7 +70,6 @@ namespace Unmined.Core.Stylesheets
             return options;
         }
 
-        /// <summary>A literal colour, else the resolved HSL colour of the id; false when neither.</summary>
         public static bool LookupColor(string colorId, IColorResolver resolver, out RgbColor color)
         {
             if (ColorParser.TryParse(colorId, out color))
@@ -94,10 +87,6 @@ namespace Unmined.Core.Stylesheets
             return true;
         }
 
-        /// <summary>
-        /// <paramref name="count"/> colours spread over positions 0-255, linear between the steps. Without a gradient
-        /// or steps every colour is black, and so is a step whose colour cannot be found.
-        /// </summary>
         public static RgbColor[] GenerateGradient(ITerrainColorGradient gradient, IColorResolver resolver, int count)
         {
             var colors = new RgbColor[count];
@@ -129,7 +118,6 @@ namespace Unmined.Core.Stylesheets
             return colors;
         }
 
-        /// <summary>The curve's value at each position 0-255, linear between the points; 0 without points.</summary>
         public static double[] GenerateCurveMapping(ITerrainCurve curve)
         {
             var mapping = new double[256];
@@ -175,9 +163,11 @@ namespace Unmined.Core.Stylesheets
             return best == null ? null : items[best];
         }
 
-        private static int Depth(string tag) => tag.Count(c => c == '.');
+        private static int Depth(string tag)
+        {
+            return tag.Count(c => c == '.');
+        }
 
-        /// <summary>Linear between the sorted positions; the first/last value beyond them.</summary>
         private static double Interpolate(double[] positions, double[] values, double position)
         {
             var last = positions.Length - 1;

@@ -3,7 +3,6 @@ using System.ComponentModel;
 
 namespace Unmined.Core.Stylesheets
 {
-    /// <summary>Map colours: named colours, gradients, curves and the items that give blocks their colours.</summary>
     public interface ITerrainStylesheet : INotifyPropertyChanged
     {
         string DisplayName { get; set; }
@@ -17,7 +16,7 @@ namespace Unmined.Core.Stylesheets
         ICollection<ITerrainStylesheetItem> Items { get; set; }
     }
 
-    /// <summary>A named HSL colour: hue in degrees, saturation and lightness in percent.</summary>
+    // Hue in degrees, saturation and lightness in percent.
     public interface ITerrainColor : INotifyPropertyChanged
     {
         string Id { get; set; }
@@ -38,10 +37,10 @@ namespace Unmined.Core.Stylesheets
 
     public interface ITerrainColorGradientStep : INotifyPropertyChanged
     {
-        /// <summary>0-255.</summary>
+        // 0-255.
         double Position { get; set; }
 
-        /// <summary>A literal colour (#rrggbb) or the id of a colour of the stylesheet.</summary>
+        // A literal colour (#rrggbb) or the id of a colour of the stylesheet.
         string ColorId { get; set; }
     }
 
@@ -54,19 +53,18 @@ namespace Unmined.Core.Stylesheets
 
     public interface ITerrainCurvePoint : INotifyPropertyChanged
     {
-        /// <summary>0-255.</summary>
+        // 0-255.
         double Position { get; set; }
 
-        /// <summary>-1..1.</summary>
+        // -1..1.
         double Value { get; set; }
     }
 
-    /// <summary>The colours of the blocks it applies to (block ids or #tags).</summary>
     public interface ITerrainStylesheetItem : INotifyPropertyChanged
     {
         ICollection<string> AppliesTo { get; set; }
 
-        /// <summary>A literal colour (#rrggbb) or the id of a colour of the stylesheet.</summary>
+        // A literal colour (#rrggbb) or the id of a colour of the stylesheet.
         string BaseColorId { get; set; }
 
         string ElevationColorsId { get; set; }

@@ -4,9 +4,7 @@ using System.Text;
 
 namespace Unmined.Minecraft.Nbt
 {
-    /// <summary>
-    /// Reads NBT (big-endian, uncompressed: callers decompress the stream).
-    /// </summary>
+    // Big-endian, uncompressed: callers decompress the stream.
     public sealed class NbtReader
     {
         private readonly byte[] _data;
@@ -17,7 +15,6 @@ namespace Unmined.Minecraft.Nbt
             _data = data;
         }
 
-        /// <summary>Reads the root tag (a named tag, usually a compound) of the stream.</summary>
         public static TagNode Read(Stream stream)
         {
             var buffer = new MemoryStream();

@@ -2,16 +2,10 @@ using System.Collections.Generic;
 
 namespace Unmined.Minecraft.Nbt
 {
-    /// <summary>
-    /// A tag of the NBT format.
-    /// </summary>
     public abstract class TagNode
     {
     }
 
-    /// <summary>
-    /// A tag that holds one value (a number, a string or an array).
-    /// </summary>
     public abstract class TagNodeValue<T> : TagNode
     {
         public T Data { get; internal set; }
@@ -66,8 +60,10 @@ namespace Unmined.Minecraft.Nbt
     {
         private readonly Dictionary<string, TagNode> _tags = new Dictionary<string, TagNode>();
 
-        /// <summary>The child tag of that name, null when missing.</summary>
-        public TagNode this[string name] => _tags.TryGetValue(name, out var tag) ? tag : null;
+        public TagNode this[string name]
+        {
+            get { return _tags.TryGetValue(name, out var tag) ? tag : null; }
+        }
 
         internal void Add(string name, TagNode tag)
         {

@@ -3,10 +3,6 @@ using Unmined.Minecraft.Nbt;
 
 namespace Unmined.Minecraft.World
 {
-    /// <summary>
-    /// A decoded chunk of the numeric-id Anvil format: per section of 16 blocks in height, the block numbers
-    /// (Blocks, and the Add nibbles for numbers above 255) and the Data nibbles; index y*256 + z*16 + x.
-    /// </summary>
     internal sealed class Chunk : IChunk
     {
         private const int SectionCount = 16;
@@ -55,6 +51,9 @@ namespace Unmined.Minecraft.World
             return data == null ? (byte)0 : (byte)Nibble(data, (y & 15) << 8 | z << 4 | x);
         }
 
-        private static int Nibble(byte[] nibbles, int index) => nibbles[index >> 1] >> ((index & 1) << 2) & 15;
+        private static int Nibble(byte[] nibbles, int index)
+        {
+            return nibbles[index >> 1] >> ((index & 1) << 2) & 15;
+        }
     }
 }

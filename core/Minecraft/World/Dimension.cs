@@ -6,9 +6,6 @@ using Unmined.Minecraft.Geometry;
 
 namespace Unmined.Minecraft.World
 {
-    /// <summary>
-    /// The region files (r.X.Z.mca) of one region folder. Held areas keep their region files in memory.
-    /// </summary>
     public class Dimension : IHaveRegions<IRegion>, ICache
     {
         private readonly string _regionFolder;
@@ -34,7 +31,6 @@ namespace Unmined.Minecraft.World
             }
         }
 
-        /// <summary>The region, null when its file is missing; a region that is not held is read from its file now.</summary>
         public IRegion GetRegion(RegionPoint regionLocation)
         {
             var held = GetHeld(regionLocation);
@@ -44,7 +40,6 @@ namespace Unmined.Minecraft.World
             return File.Exists(path) ? new Region(regionLocation, path, false) : null;
         }
 
-        /// <summary>The region file's last write time (UTC), DateTime.MinValue when it is missing.</summary>
         public DateTime GetRegionTimestamp(RegionPoint regionLocation)
         {
             var held = GetHeld(regionLocation);
@@ -54,7 +49,10 @@ namespace Unmined.Minecraft.World
             return File.Exists(path) ? File.GetLastWriteTimeUtc(path) : DateTime.MinValue;
         }
 
-        public bool HasRegion(RegionPoint regionLocation) => GetHeld(regionLocation) != null || File.Exists(GetPath(regionLocation));
+        public bool HasRegion(RegionPoint regionLocation)
+        {
+            return GetHeld(regionLocation) != null || File.Exists(GetPath(regionLocation));
+        }
 
         public void HoldArea(BlockRect blockRect)
         {
@@ -90,7 +88,10 @@ namespace Unmined.Minecraft.World
                 return _holds.TryGetValue(regionLocation, out var hold) ? hold.Region : null;
         }
 
-        private string GetPath(RegionPoint regionLocation) => Path.Combine(_regionFolder, "r." + regionLocation.X + "." + regionLocation.Z + ".mca");
+        private string GetPath(RegionPoint regionLocation)
+        {
+            return Path.Combine(_regionFolder, "r." + regionLocation.X + "." + regionLocation.Z + ".mca");
+        }
 
         private static IEnumerable<RegionPoint> GetRegionPoints(BlockRect blockRect)
         {

@@ -7,25 +7,17 @@ using Unmined.Minecraft.Nbt;
 
 namespace Unmined.Minecraft.World
 {
-    /// <summary>
-    /// A region file: 32 × 32 chunks.
-    /// </summary>
     public interface IRegion
     {
         RegionPoint Location { get; }
 
-        /// <summary>The last write time (UTC) of the region file when it was read.</summary>
         DateTime Timestamp { get; }
 
         bool HasChunk(ChunkPoint chunkLocation);
 
-        /// <summary>The decoded chunk, null when the region file does not hold it.</summary>
         IChunk GetChunk(ChunkPoint chunkLocation);
     }
 
-    /// <summary>
-    /// A region file read either whole (kept in memory) or by its header only (chunks then read from the file).
-    /// </summary>
     internal sealed class Region : IRegion
     {
         private const int SectorSize = 4096;
@@ -48,7 +40,10 @@ namespace Unmined.Minecraft.World
 
         public DateTime Timestamp { get; }
 
-        public bool HasChunk(ChunkPoint chunkLocation) => GetEntry(chunkLocation) != 0;
+        public bool HasChunk(ChunkPoint chunkLocation)
+        {
+            return GetEntry(chunkLocation) != 0;
+        }
 
         public IChunk GetChunk(ChunkPoint chunkLocation)
         {
@@ -74,16 +69,23 @@ namespace Unmined.Minecraft.World
             }
         }
 
-        private int GetEntry(ChunkPoint chunkLocation) => _data.Length < SectorSize
-            ? 0
-            : ReadInt(_data, ((chunkLocation.X & 31) + (chunkLocation.Z & 31) * 32) * 4);
+        private int GetEntry(ChunkPoint chunkLocation)
+        {
+            return _data.Length < SectorSize
+                ? 0
+                : ReadInt(_data, ((chunkLocation.X & 31) + (chunkLocation.Z & 31) * 32) * 4);
+        }
 
-        private static int ReadInt(byte[] data, int index) =>
-            data[index] << 24 | data[index + 1] << 16 | data[index + 2] << 8 | data[index + 3];
+        private static int ReadInt(byte[] data, int index)
+        {
+            return data[index] << 24 | data[index + 1] << 16 | data[index + 2] << 8 | data[index + 3];
+        }
 
-        private FileStream Open() => new FileStream(_path, FileMode.Open, FileAccess.Read, FileShare.ReadWrite | FileShare.Delete);
+        private FileStream Open()
+        {
+            return new FileStream(_path, FileMode.Open, FileAccess.Read, FileShare.ReadWrite | FileShare.Delete);
+        }
 
-        /// <summary>Reads up to <paramref name="count"/> bytes at <paramref name="offset"/> (fewer at the end of the file).</summary>
         private static byte[] ReadAt(FileStream file, long offset, int count)
         {
             file.Position = offset;

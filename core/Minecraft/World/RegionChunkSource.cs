@@ -4,12 +4,8 @@ using Unmined.Minecraft.Geometry;
 
 namespace Unmined.Minecraft.World
 {
-    /// <summary>
-    /// The chunks of a dimension's region files.
-    /// </summary>
     public class RegionChunkSource : IHaveChunks<IChunk>, ICache
     {
-        /// <summary>The number of chunks decoded so far (all sources).</summary>
         public static long ChunksRead;
 
         private readonly Dimension _dimension;
@@ -19,31 +15,51 @@ namespace Unmined.Minecraft.World
             _dimension = dimension;
         }
 
-        /// <summary>Never raised: region files are not watched.</summary>
         public event EventHandler<ChunkRect> Updated
         {
             add { }
             remove { }
         }
 
-        public ChunkRect BoundsChunkRect => _dimension.BoundsRegionRect.ToChunkRect();
+        public ChunkRect BoundsChunkRect
+        {
+            get { return _dimension.BoundsRegionRect.ToChunkRect(); }
+        }
 
-        public IChunk GetChunk(ChunkPoint chunkLocation) => _dimension.GetRegion(chunkLocation.Region)?.GetChunk(chunkLocation);
+        public IChunk GetChunk(ChunkPoint chunkLocation)
+        {
+            return _dimension.GetRegion(chunkLocation.Region)?.GetChunk(chunkLocation);
+        }
 
-        public DateTime GetChunkTimestamp(ChunkPoint chunkLocation) => _dimension.GetRegionTimestamp(chunkLocation.Region);
+        public DateTime GetChunkTimestamp(ChunkPoint chunkLocation)
+        {
+            return _dimension.GetRegionTimestamp(chunkLocation.Region);
+        }
 
-        public bool HasChunk(ChunkPoint chunkLocation) => _dimension.GetRegion(chunkLocation.Region)?.HasChunk(chunkLocation) == true;
+        public bool HasChunk(ChunkPoint chunkLocation)
+        {
+            return _dimension.GetRegion(chunkLocation.Region)?.HasChunk(chunkLocation) == true;
+        }
 
-        public bool HasChunks(ChunkRect chunkRect) => chunkRect.EnumPoints()
-            .GroupBy(chunk => chunk.Region)
-            .Any(chunks =>
-            {
-                var region = _dimension.GetRegion(chunks.Key);
-                return region != null && chunks.Any(region.HasChunk);
-            });
+        public bool HasChunks(ChunkRect chunkRect)
+        {
+            return chunkRect.EnumPoints()
+                .GroupBy(chunk => chunk.Region)
+                .Any(chunks =>
+                {
+                    var region = _dimension.GetRegion(chunks.Key);
+                    return region != null && chunks.Any(region.HasChunk);
+                });
+        }
 
-        public void HoldArea(BlockRect blockRect) => _dimension.HoldArea(blockRect);
+        public void HoldArea(BlockRect blockRect)
+        {
+            _dimension.HoldArea(blockRect);
+        }
 
-        public void ReleaseArea(BlockRect blockRect) => _dimension.ReleaseArea(blockRect);
+        public void ReleaseArea(BlockRect blockRect)
+        {
+            _dimension.ReleaseArea(blockRect);
+        }
     }
 }

@@ -6,9 +6,6 @@ using Unmined.Minecraft.Nbt;
 
 namespace Unmined.Minecraft.World
 {
-    /// <summary>
-    /// A world folder: level.dat and the dimensions ("." is the folder's own region/, others are sub-folders holding region/).
-    /// </summary>
     public class World
     {
         public World(string path)
@@ -23,9 +20,11 @@ namespace Unmined.Minecraft.World
 
         public WorldProperties WorldProperties { get; }
 
-        public IEnumerable<string> EnumDimensionIds() => EnumDimensionIds(Path);
+        public IEnumerable<string> EnumDimensionIds()
+        {
+            return EnumDimensionIds(Path);
+        }
 
-        /// <summary>"." first when the folder holds region/, then every sub-folder holding region/, by name.</summary>
         public static IEnumerable<string> EnumDimensionIds(string path)
         {
             var subFolders = Directory.GetDirectories(path)
@@ -35,8 +34,11 @@ namespace Unmined.Minecraft.World
             return Directory.Exists(System.IO.Path.Combine(path, "region")) ? new[] { "." }.Concat(subFolders) : subFolders;
         }
 
-        public Dimension GetDimension(string dimensionId) => new Dimension(dimensionId == "."
-            ? System.IO.Path.Combine(Path, "region")
-            : System.IO.Path.Combine(Path, dimensionId, "region"));
+        public Dimension GetDimension(string dimensionId)
+        {
+            return new Dimension(dimensionId == "."
+                ? System.IO.Path.Combine(Path, "region")
+                : System.IO.Path.Combine(Path, dimensionId, "region"));
+        }
     }
 }

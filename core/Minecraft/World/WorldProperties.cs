@@ -5,9 +5,6 @@ using Unmined.Minecraft.Nbt;
 
 namespace Unmined.Minecraft.World
 {
-    /// <summary>
-    /// The properties of a world read from its level.dat.
-    /// </summary>
     public class WorldProperties
     {
         public WorldProperties(TagNode nbt)
@@ -25,7 +22,6 @@ namespace Unmined.Minecraft.World
             GeneratorOptions = TagAccessor.GetAsStringDef(nbt, "Data/generatorOptions", "");
         }
 
-        /// <summary>The root compound of level.dat (it holds "Data").</summary>
         public TagNode Nbt { get; }
 
         public string LevelName { get; }
@@ -34,7 +30,6 @@ namespace Unmined.Minecraft.World
 
         public BlockPoint SpawnPosition { get; }
 
-        /// <summary>The player's position; the spawn position when level.dat has no player.</summary>
         public BlockPoint PlayerPosition { get; }
 
         public string GeneratorName { get; }

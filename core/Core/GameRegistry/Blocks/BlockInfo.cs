@@ -6,7 +6,7 @@ namespace Unmined.Core.GameRegistry.Blocks
     {
         public int BlockNumber { get; set; }
 
-        /// <summary>Null for the entry that stands for every data value of the block number.</summary>
+        // Null for the entry that stands for every data value of the block number.
         public byte? BlockData { get; set; }
 
         public string BlockId { get; set; }

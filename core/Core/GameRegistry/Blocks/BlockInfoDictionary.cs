@@ -5,10 +5,6 @@ using Unmined.Core.Metapacks;
 
 namespace Unmined.Core.GameRegistry.Blocks
 {
-    /// <summary>
-    /// The blocks of a number ↔ id table (lines "number TAB id") described by metapacks (later metapacks override
-    /// earlier ones). One entry per block number; data values have no entries of their own.
-    /// </summary>
     public class BlockInfoDictionary : IBlockInfoDictionary
     {
         private readonly List<BlockInfo> _all = new List<BlockInfo>();
@@ -42,7 +38,10 @@ namespace Unmined.Core.GameRegistry.Blocks
             }
         }
 
-        public IList<BlockInfo> GetAllBlockInfo() => _all;
+        public IList<BlockInfo> GetAllBlockInfo()
+        {
+            return _all;
+        }
 
         public BlockInfo GetBlockInfo(int blockNumber, byte? blockData)
         {

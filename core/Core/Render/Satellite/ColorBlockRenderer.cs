@@ -4,9 +4,6 @@ using Unmined.Core.Render.Terrain;
 
 namespace Unmined.Core.Render.Satellite
 {
-    /// <summary>
-    /// Fills the icon square with the block's surface colour.
-    /// </summary>
     public class ColorBlockRenderer : IBlockRenderer
     {
         private readonly TerrainRenderOptions _options;

@@ -1,8 +1,6 @@
 namespace Unmined.Core.Render.Terrain
 {
-    /// <summary>
-    /// What the terrain renderer needs: a colour for each block (ARGB, indexed by blockNumber * 16 + blockData).
-    /// </summary>
+    // Colours are ARGB, indexed by blockNumber * 16 + blockData.
     public class TerrainRenderOptions
     {
         public const int BlockCount = 4096 * 16;

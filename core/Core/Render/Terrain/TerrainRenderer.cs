@@ -11,22 +11,14 @@ using Unmined.Minecraft.World;
 
 namespace Unmined.Core.Render.Terrain
 {
-    /// <summary>
-    /// Draws the top visible block of each column in its colour, shaded by the heights of its north and west
-    /// neighbours.
-    /// </summary>
     public class TerrainRenderer
     {
         public TerrainRenderOptions Options { get; set; }
 
-        /// <summary>n ≥ 0: a block is 2^n pixels; n &lt; 0: a pixel is 2^-n blocks (sampled).</summary>
+        // n >= 0: a block is 2^n pixels; n < 0: a pixel is 2^-n blocks (sampled).
         public int ZoomLevel { get; set; }
 
-        /// <summary>
-        /// Draws <paramref name="blockRect"/> into <paramref name="pixels"/> (premultiplied ARGB, row stride
-        /// <paramref name="pixelsWidth"/>) at (<paramref name="destX"/>, <paramref name="destY"/>); columns without
-        /// a visible block at or above <paramref name="minY"/> stay transparent. The satellite renderer is unused.
-        /// </summary>
+        // pixels: premultiplied ARGB, row stride pixelsWidth.
         public void Render(IHaveChunks<ISliceTile> source, SatelliteRenderer satelliteRenderer, BlockRect blockRect, int[] pixels, int pixelsWidth, int destX, int destY, int minY, CancellationToken ct)
         {
             var scale = ZoomLevel >= 0 ? 1 << ZoomLevel : 1;
@@ -77,7 +69,6 @@ namespace Unmined.Core.Render.Terrain
             return tile;
         }
 
-        /// <summary>Scales the colour channels and premultiplies them by alpha.</summary>
         private static int Shade(int argb, double factor)
         {
             var alpha = (argb >> 24) & 255;

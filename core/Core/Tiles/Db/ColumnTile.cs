@@ -3,10 +3,6 @@ using Unmined.Minecraft.Geometry;
 
 namespace Unmined.Core.Tiles.Db
 {
-    /// <summary>
-    /// Columns of blocks over a rectangle, top down, each block packed into an int (number, data, Y).
-    /// Filled once with <see cref="SetColumn"/> and <see cref="Complete"/> before it is used.
-    /// </summary>
     public abstract class ColumnTile
     {
         private readonly BlockRect _blockRect;
@@ -31,7 +27,6 @@ namespace Unmined.Core.Tiles.Db
                 yield return new DbBlock(_blocks[i] >> 12, (byte)(_blocks[i] >> 8 & 15), _blocks[i] & 255);
         }
 
-        /// <summary>The Y of the column's first block, -1 when the column is empty.</summary>
         protected int GetFirstY(BlockPoint point)
         {
             if (!_blockRect.Contains(point))

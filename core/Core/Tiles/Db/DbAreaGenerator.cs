@@ -5,9 +5,6 @@ using Unmined.Minecraft.World;
 
 namespace Unmined.Core.Tiles.Db
 {
-    /// <summary>
-    /// Builds db tiles from chunks: each column's non-air blocks, top down.
-    /// </summary>
     public static class DbAreaGenerator
     {
         public static IDbTile Generate(ChunkRect chunkRect, IHaveChunks<IChunk> chunkSource, CancellationToken ct)

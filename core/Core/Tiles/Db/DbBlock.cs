@@ -1,8 +1,6 @@
 namespace Unmined.Core.Tiles.Db
 {
-    /// <summary>
-    /// A block of a column: its number, data value and height. The default value stands for "no block".
-    /// </summary>
+    // The default value stands for "no block".
     public struct DbBlock
     {
         public DbBlock(int id, byte data, int y)

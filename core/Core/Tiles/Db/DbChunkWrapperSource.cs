@@ -5,9 +5,6 @@ using Unmined.Minecraft.World;
 
 namespace Unmined.Core.Tiles.Db
 {
-    /// <summary>
-    /// Db tiles made straight from a chunk source, one chunk at a time, without keeping them.
-    /// </summary>
     public class DbChunkWrapperSource : IHaveChunks<IDbTile>, ICache
     {
         private readonly IHaveChunks<IChunk> _chunkSource;
@@ -23,7 +20,10 @@ namespace Unmined.Core.Tiles.Db
             remove { _chunkSource.Updated -= value; }
         }
 
-        public ChunkRect BoundsChunkRect => _chunkSource.BoundsChunkRect;
+        public ChunkRect BoundsChunkRect
+        {
+            get { return _chunkSource.BoundsChunkRect; }
+        }
 
         public IDbTile GetChunk(ChunkPoint chunkLocation)
         {
@@ -32,11 +32,20 @@ namespace Unmined.Core.Tiles.Db
             return DbAreaGenerator.Generate(new ChunkRect(chunkLocation.X, chunkLocation.Z, 1, 1), _chunkSource, CancellationToken.None);
         }
 
-        public DateTime GetChunkTimestamp(ChunkPoint chunkLocation) => _chunkSource.GetChunkTimestamp(chunkLocation);
+        public DateTime GetChunkTimestamp(ChunkPoint chunkLocation)
+        {
+            return _chunkSource.GetChunkTimestamp(chunkLocation);
+        }
 
-        public bool HasChunk(ChunkPoint chunkLocation) => _chunkSource.HasChunk(chunkLocation);
+        public bool HasChunk(ChunkPoint chunkLocation)
+        {
+            return _chunkSource.HasChunk(chunkLocation);
+        }
 
-        public bool HasChunks(ChunkRect chunkRect) => _chunkSource.HasChunks(chunkRect);
+        public bool HasChunks(ChunkRect chunkRect)
+        {
+            return _chunkSource.HasChunks(chunkRect);
+        }
 
         public void HoldArea(BlockRect blockRect)
         {

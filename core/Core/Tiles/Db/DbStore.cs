@@ -3,9 +3,6 @@ using Unmined.Minecraft.Geometry;
 
 namespace Unmined.Core.Tiles.Db
 {
-    /// <summary>
-    /// The db tiles of a dimension, in memory.
-    /// </summary>
     public class DbStore : TileStore<IDbTile>
     {
         public void SetTile(IntPoint tileLocation, IDbTile tile, DateTime timestamp)

@@ -5,7 +5,7 @@ namespace Unmined.Core.Tiles.Db
 {
     public interface IDbTile
     {
-        /// <summary>The non-air blocks of the column at <paramref name="point"/> (world coordinates), top down.</summary>
+        // point in world coordinates; the non-air blocks of the column, top down.
         IEnumerable<DbBlock> GetBlocks(BlockPoint point);
     }
 }

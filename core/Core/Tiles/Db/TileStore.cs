@@ -6,10 +6,6 @@ using Unmined.Minecraft.World;
 
 namespace Unmined.Core.Tiles.Db
 {
-    /// <summary>
-    /// Square tiles of <see cref="TileSize"/> blocks kept in memory, with their timestamps and counted holds:
-    /// a tile whose holds drop to zero is dropped.
-    /// </summary>
     public abstract class TileStore<T> : IHaveChunks<T>, ICache
         where T : class
     {
@@ -18,7 +14,10 @@ namespace Unmined.Core.Tiles.Db
 
         public event EventHandler<ChunkRect> Updated;
 
-        public int TileSize => 256;
+        public int TileSize
+        {
+            get { return 256; }
+        }
 
         public ChunkRect BoundsChunkRect
         {
@@ -113,7 +112,6 @@ namespace Unmined.Core.Tiles.Db
             return GetEntry(tileLocation)?.Hash;
         }
 
-        /// <summary>Drops every tile.</summary>
         protected void Clear()
         {
             var bounds = BoundsChunkRect;

@@ -7,11 +7,6 @@ using Unmined.Minecraft.World;
 
 namespace Unmined.Core.Tiles.Slice
 {
-    /// <summary>
-    /// Finds the visible blocks of each column: blocks above MaxY are gone, air and filtered blocks are absent;
-    /// with underground x-ray, a cut through solid ground shows what lies under the first open space below it;
-    /// a non-covering block lets the block under it show too.
-    /// </summary>
     public static class SliceTileGenerator
     {
         public static SliceTile Generate(ChunkRect chunkRect, IHaveChunks<IDbTile> dbSource, SliceTileGeneratorOptions options, CancellationToken ct)

@@ -2,9 +2,7 @@ using Unmined.Core.GameRegistry.Blocks;
 
 namespace Unmined.Core.Tiles.Slice
 {
-    /// <summary>
-    /// How columns are sliced; the arrays are indexed by block number.
-    /// </summary>
+    // The arrays are indexed by block number.
     public class SliceTileGeneratorOptions
     {
         public const int BlockCount = 4096;
@@ -17,7 +15,6 @@ namespace Unmined.Core.Tiles.Slice
 
         public bool[] NonCoveringBlocks { get; set; } = new bool[BlockCount];
 
-        /// <summary>The blocks hidden while <see cref="IsFilterEnabled"/>.</summary>
         public bool[] FilteredBlocks { get; set; } = new bool[BlockCount];
 
         public bool IsFilterEnabled { get; set; }

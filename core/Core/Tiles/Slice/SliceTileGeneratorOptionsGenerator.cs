@@ -7,7 +7,7 @@ namespace Unmined.Core.Tiles.Slice
 {
     public static class SliceTileGeneratorOptionsGenerator
     {
-        /// <param name="blockFilterOptions">Null for no filter.</param>
+        // blockFilterOptions: null for no filter.
         public static SliceTileGeneratorOptions Generate(IBlockInfoDictionary dictionary, int maxY, bool useUndergroundXRay, IBlockFilterOptions blockFilterOptions)
         {
             var options = new SliceTileGeneratorOptions
