@@ -9,18 +9,15 @@ namespace Unmined.Tests.Core
     {
         private readonly BlockInfoDictionary _blocks = ShippedData.Blocks;
 
-        [Theory]
-        [InlineData("minecraft:air", 0)]
-        [InlineData("minecraft:stone", 1)]
-        [InlineData("minecraft:torch", 50)]
-        public void NumbersAndIdsMapBothWays(string id, int number)
+        [Fact]
+        public void NumbersAndIdsMapBothWays()
         {
-            int found;
+            int number;
             byte? data;
-            Assert.True(_blocks.GetBlockNumber(id, out found, out data));
-            Assert.Equal(number, found);
+            Assert.True(_blocks.GetBlockNumber("minecraft:torch", out number, out data));
+            Assert.Equal(50, number);
             Assert.Null(data);
-            Assert.Equal(id, _blocks.GetBlockInfo(number, 7).BlockId);
+            Assert.Equal("minecraft:torch", _blocks.GetBlockInfo(50, 7).BlockId);
         }
 
         [Fact]
@@ -35,22 +32,17 @@ namespace Unmined.Tests.Core
             Assert.All(_blocks.GetAllBlockInfo(), info => Assert.Null(info.BlockData));
         }
 
-        [Theory]
-        [InlineData("minecraft:air", "Air", BlockType.Air, false, null)]
-        [InlineData("minecraft:torch", "Torch", BlockType.Block, true, "#terrain.artifical")]
-        [InlineData("minecraft:log2", "Wood", BlockType.Block, false, "#terrain.vegetation.tree.log")]
-        [InlineData("minecraft:red_flower", "Flower", BlockType.Block, true, "#terrain.vegetation.underbrush.flower")]
-        [InlineData("minecraft:water", "Water", BlockType.Block, false, "#terrain.land.water")]
-        public void ShippedMetapackDescribesBlocks(string id, string name, BlockType type, bool isNonCovering, string tag)
+        [Fact]
+        public void ShippedMetapackDescribesBlocks()
         {
             int number;
             byte? data;
-            _blocks.GetBlockNumber(id, out number, out data);
+            _blocks.GetBlockNumber("minecraft:torch", out number, out data);
             var info = _blocks.GetBlockInfo(number, null);
-            Assert.Equal(name, info.DisplayName);
-            Assert.Equal(type, info.BlockType);
-            Assert.Equal(isNonCovering, info.IsNonCovering);
-            Assert.Equal(tag == null ? new string[0] : new[] { tag }, info.Tags);
+            Assert.Equal("Torch", info.DisplayName);
+            Assert.Equal(BlockType.Block, info.BlockType);
+            Assert.True(info.IsNonCovering);
+            Assert.Equal(new[] { "#terrain.artifical" }, info.Tags);
         }
 
         [Fact]

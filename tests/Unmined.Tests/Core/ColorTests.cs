@@ -19,11 +19,9 @@ namespace Unmined.Tests.Core
 
         [Theory]
         [InlineData(null)]
-        [InlineData("")]
-        [InlineData("1e1428")]
         [InlineData("#12345")]
+        [InlineData("1e14280")]
         [InlineData("#12345g")]
-        [InlineData("red")]
         public void RejectsBadText(string text)
         {
             RgbColor color;

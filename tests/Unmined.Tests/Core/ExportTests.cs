@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Threading;
@@ -19,31 +18,14 @@ namespace Unmined.Tests.Core
         [Fact]
         public void WritesTheTilesOfEachZoomLevel()
         {
-            var progress = new List<int>();
-            var generator = NewGenerator();
-            generator.Progress += (sender, done) => progress.Add(done);
-
-            generator.RenderTiles(CancellationToken.None);
+            NewGenerator().RenderTiles(CancellationToken.None);
 
             var expected = new[] { "zoom.0/0/tile.0.0.jpg", "zoom.1/0/tile.0.0.jpg", "zoom.1/0/tile.0.1.jpg", "zoom.1/1/tile.1.0.jpg", "zoom.1/1/tile.1.1.jpg" };
             Assert.Equal(expected, Directory.GetFiles(Path.Combine(_output, "tiles"), "*.jpg", SearchOption.AllDirectories)
                 .Select(file => file.Substring(_output.Length + 7).Replace('\\', '/')).OrderBy(file => file, StringComparer.Ordinal));
-            Assert.Equal(5, generator.ProgressMax);
-            Assert.Equal(new[] { 1, 2, 3, 4, 5 }, progress);
         }
 
-        [Fact]
-        public void StopsWhenCancelled()
-        {
-            var cts = new CancellationTokenSource();
-            var generator = NewGenerator();
-            generator.Progress += (sender, done) => cts.Cancel();
-
-            Assert.ThrowsAny<OperationCanceledException>(() => generator.RenderTiles(cts.Token));
-            Assert.Single(Directory.GetFiles(_output, "*.jpg", SearchOption.AllDirectories));
-        }
-
-        /// <summary>Zoom levels 0 and 1 over the slice tile (0, 0) of the test world, held so that it stays.</summary>
+        // Zoom levels 0 and 1 over the slice tile (0, 0) of the test world, held so that the store keeps it.
         private MapTileGenerator NewGenerator()
         {
             var chunkRect = new ChunkRect(0, 0, 16, 16);

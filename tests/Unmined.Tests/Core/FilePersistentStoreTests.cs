@@ -20,7 +20,10 @@ namespace Unmined.Tests.Core
             Write("broken.json", "{'DisplayName':");
         }
 
-        public void Dispose() => Directory.Delete(_folder, true);
+        public void Dispose()
+        {
+            Directory.Delete(_folder, true);
+        }
 
         [Fact]
         public void ReadsEveryJsonFileAndSkipsBrokenOnes()
@@ -50,9 +53,14 @@ namespace Unmined.Tests.Core
             Assert.Equal(new[] { "Entity" }, changes);
         }
 
-        private static IEnumerable<string> Names(IFilePersistentStore<IMetapack> store) =>
-            store.Items.Select(item => item.Entity.DisplayName).OrderBy(name => name);
+        private static IEnumerable<string> Names(IFilePersistentStore<IMetapack> store)
+        {
+            return store.Items.Select(item => item.Entity.DisplayName).OrderBy(name => name);
+        }
 
-        private void Write(string name, string json) => File.WriteAllText(Path.Combine(_folder, name), json);
+        private void Write(string name, string json)
+        {
+            File.WriteAllText(Path.Combine(_folder, name), json);
+        }
     }
 }

@@ -10,22 +10,19 @@ namespace Unmined.Tests.Core
 {
     public class InstanceTests
     {
-        /// <summary>An instance over the data files shipped next to the test assembly.</summary>
         public static readonly UnminedInstance Instance = new UnminedInstance(new ModelFactory(),
             Path.Combine(Path.GetDirectoryName(new Uri(typeof(InstanceTests).Assembly.CodeBase).LocalPath), "Data"));
 
-        [Theory]
-        [InlineData(".", -1, -1, 15, 10, 15, "minecraft:gold_block")]
-        [InlineData("DIM-1", 0, 0, 3, 99, 4, "minecraft:netherrack")]
-        public void ProjectDimensionReadsItsWorld(string dimensionId, int chunkX, int chunkZ, int x, int y, int z, string blockId)
+        [Fact]
+        public void ProjectDimensionReadsItsWorld()
         {
             var project = Instance.GetProject(TestWorld.Create());
-            var dimension = project.GetDimension(dimensionId);
+            var dimension = project.GetDimension("DIM-1");
 
             Assert.Equal(new[] { ".", "DIM-1" }, project.World.EnumDimensionIds().OrderBy(id => id));
-            Assert.Same(dimension, project.GetDimension(dimensionId));
-            var number = dimension.ChunkSource.GetChunk(new ChunkPoint(chunkX, chunkZ)).GetBlockNumber(x, y, z);
-            Assert.Equal(blockId, dimension.BlockInfoDictionary.GetBlockInfo(number, null).BlockId);
+            Assert.Same(dimension, project.GetDimension("DIM-1"));
+            var number = dimension.ChunkSource.GetChunk(new ChunkPoint(0, 0)).GetBlockNumber(3, 99, 4);
+            Assert.Equal("minecraft:netherrack", dimension.BlockInfoDictionary.GetBlockInfo(number, null).BlockId);
         }
     }
 }

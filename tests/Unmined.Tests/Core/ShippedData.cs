@@ -7,7 +7,6 @@ using Unmined.Core.Stylesheets;
 
 namespace Unmined.Tests.Core
 {
-    /// <summary>The data files shipped in Data/ next to the test assembly.</summary>
     internal static class ShippedData
     {
         public static readonly IFactory Factory = new ModelFactory();
@@ -20,7 +19,10 @@ namespace Unmined.Tests.Core
 
         public static readonly BlockInfoDictionary Blocks = new BlockInfoDictionary(BlockIdTable, new[] { Vanilla });
 
-        private static T Read<T>(params string[] path) => Factory.DeserializeFromJson<T>(File.ReadAllText(PathOf(path)));
+        private static T Read<T>(params string[] path)
+        {
+            return Factory.DeserializeFromJson<T>(File.ReadAllText(PathOf(path)));
+        }
 
         private static string PathOf(params string[] path)
         {

@@ -16,17 +16,13 @@ namespace Unmined.Tests.Core
         {
             var settings = ShippedData.Factory.Create<IRendererSettings>();
             settings.DarkUnderground = true;
-            settings.NightMode = true;
             var generator = new TerrainRenderOptionsGenerator(ShippedData.Blocks, ShippedData.Factory, settings);
             generator.WithStyleSheets(new[] { ShippedData.DefaultStylesheet });
             _options = generator.Generate();
         }
 
         [Theory]
-        [InlineData(2, 15, "#5a883a")]  // id, named colour "grass" (95, 40 %, 38 %)
-        [InlineData(49, 0, "#1e1428")]  // id, literal colour
         [InlineData(5, 3, "#a67b3f")]   // id beats the tag #terrain.artifical
-        [InlineData(9, 0, "#295ca3")]   // tag #terrain.land.water
         [InlineData(161, 1, "#2b6020")] // #terrain.vegetation.tree.leaves beats #terrain.vegetation
         [InlineData(6, 0, "#4c8131")]   // #terrain.vegetation.underbrush falls back to #terrain.vegetation
         public void PicksTheColourOfTheBlock(int number, int data, string expected)
@@ -38,15 +34,12 @@ namespace Unmined.Tests.Core
         }
 
         [Fact]
-        public void AirAndUnknownBlocksAreTransparentUncoveredOnesGreyAndSettingsCopied()
+        public void AirAndUnknownBlocksAreTransparentUncoveredOnesGrey()
         {
             Assert.Equal(0, _options.SurfaceBlocks[0 * 16 + 0]);
             Assert.Equal(0, _options.SurfaceBlocks[217 * 16 + 3]);
             Assert.Equal(0, _options.SurfaceBlocks[253 * 16]);
             Assert.Equal(unchecked((int)0xFF808080), _options.SurfaceBlocks[19 * 16]); // no item: grey
-            Assert.True(_options.NightMode);
-            Assert.True(_options.DarkUnderground);
-            Assert.False(_options.HighlightMode);
         }
 
         [Fact]

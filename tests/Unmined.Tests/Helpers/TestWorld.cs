@@ -6,9 +6,12 @@ using System.Text;
 
 namespace Unmined.Tests
 {
-    /// <summary>
-    /// Writes the small test world described in TESTWORLD.md into a new temporary folder.
-    /// </summary>
+    // Writes a small world (numeric block ids) into a new temporary folder. level.dat: "TestWorld", seed 12345,
+    // generator "default" 1, spawn 8 64 -8, player 20.5 70 -30.5. Region r.0.0: chunk 0,0 with bedrock at y 0,
+    // stone 1-59 (air 20-24 where x < 8, a cave), dirt 60-62, grass 63, and at y 64 a torch (50:5) at 2,3,
+    // tall grass (31:1) at 4,4 and a flower (38) at 6,6; chunk 1,0 with bedrock, stone 1-55, sand 56-58 and
+    // water 59-62. Region r.-1.-1: chunk -1,-1 with bedrock, stone 1-9, cobblestone at 10 and a gold block (41)
+    // at 15,10,15. The nether (DIM-1, left out when withNether is false): chunk 0,0 of netherrack, y 0-99.
     public static class TestWorld
     {
         public static string Create(bool withNether = true)
@@ -46,7 +49,6 @@ namespace Unmined.Tests
             return path;
         }
 
-        /// <summary>Chunks zlib-compressed (type 2), sector-aligned, with the offset and timestamp tables.</summary>
         private static void WriteRegion(string path, params Chunk[] chunks)
         {
             var header = new byte[8192];
@@ -78,7 +80,6 @@ namespace Unmined.Tests
             return new Nbt().Number(0x789C, 2).Raw(deflated.ToArray()).Number(b << 16 | a, 4).ToArray();
         }
 
-        /// <summary>The blocks of one chunk by section (block numbers and data nibbles).</summary>
         private sealed class Chunk
         {
             private readonly byte[][] _blocks = new byte[16][];
@@ -120,24 +121,74 @@ namespace Unmined.Tests
             }
         }
 
-        /// <summary>A minimal big-endian NBT writer: named tags, compounds closed by End.</summary>
         private sealed class Nbt
         {
             private readonly MemoryStream _stream = new MemoryStream();
 
-            public long Length => _stream.Length;
-            public Nbt Begin(string name) => Name(10, name);
-            public Nbt End() => Number(0, 1);
-            public Nbt Byte(string name, int value) => Name(1, name).Number(value, 1);
-            public Nbt Int(string name, int value) => Name(3, name).Number(value, 4);
-            public Nbt Long(string name, long value) => Name(4, name).Number(value, 8);
-            public Nbt String(string name, string value) => Name(8, name).Text(value);
-            public Nbt List(string name, int itemType, int count) => Name(9, name).Number(itemType, 1).Number(count, 4);
-            public Nbt Double(double value) => Number(BitConverter.DoubleToInt64Bits(value), 8);
-            public Nbt Bytes(string name, byte[] value) => Name(7, name).Number(value.Length, 4).Raw(value);
-            public byte[] ToArray() => _stream.ToArray();
-            private Nbt Name(int type, string name) => Number(type, 1).Text(name);
-            private Nbt Text(string value) => Number(Encoding.UTF8.GetByteCount(value), 2).Raw(Encoding.UTF8.GetBytes(value));
+            public long Length
+            {
+                get { return _stream.Length; }
+            }
+
+            public Nbt Begin(string name)
+            {
+                return Name(10, name);
+            }
+
+            public Nbt End()
+            {
+                return Number(0, 1);
+            }
+
+            public Nbt Byte(string name, int value)
+            {
+                return Name(1, name).Number(value, 1);
+            }
+
+            public Nbt Int(string name, int value)
+            {
+                return Name(3, name).Number(value, 4);
+            }
+
+            public Nbt Long(string name, long value)
+            {
+                return Name(4, name).Number(value, 8);
+            }
+
+            public Nbt String(string name, string value)
+            {
+                return Name(8, name).Text(value);
+            }
+
+            public Nbt List(string name, int itemType, int count)
+            {
+                return Name(9, name).Number(itemType, 1).Number(count, 4);
+            }
+
+            public Nbt Double(double value)
+            {
+                return Number(BitConverter.DoubleToInt64Bits(value), 8);
+            }
+
+            public Nbt Bytes(string name, byte[] value)
+            {
+                return Name(7, name).Number(value.Length, 4).Raw(value);
+            }
+
+            public byte[] ToArray()
+            {
+                return _stream.ToArray();
+            }
+
+            private Nbt Name(int type, string name)
+            {
+                return Number(type, 1).Text(name);
+            }
+
+            private Nbt Text(string value)
+            {
+                return Number(Encoding.UTF8.GetByteCount(value), 2).Raw(Encoding.UTF8.GetBytes(value));
+            }
 
             public Nbt Raw(byte[] bytes)
             {

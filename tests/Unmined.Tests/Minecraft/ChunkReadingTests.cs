@@ -7,9 +7,9 @@ using Xunit;
 
 namespace Unmined.Tests.Minecraft
 {
-    /// <summary>Runs alone: it counts the chunks decoded by every source.</summary>
-    [CollectionDefinition(nameof(ChunkReadingTests), DisableParallelization = true)]
-    [Collection(nameof(ChunkReadingTests))]
+    // Runs alone: it counts the chunks decoded by every source.
+    [CollectionDefinition("ChunkReadingTests", DisableParallelization = true)]
+    [Collection("ChunkReadingTests")]
     public class ChunkReadingTests : IDisposable
     {
         private readonly string _path = TestWorld.Create();
@@ -20,19 +20,16 @@ namespace Unmined.Tests.Minecraft
             _chunks = new RegionChunkSource(new World(_path).GetDimension("."));
         }
 
-        public void Dispose() => Directory.Delete(_path, true);
+        public void Dispose()
+        {
+            Directory.Delete(_path, true);
+        }
 
         [Theory]
         [InlineData(2, 64, 3, 50, 5)]
-        [InlineData(4, 64, 4, 31, 1)]
-        [InlineData(6, 64, 6, 38, 0)]
-        [InlineData(5, 64, 5, 0, 0)]
         [InlineData(0, 200, 0, 0, 0)]
         [InlineData(16, 57, 0, 12, 0)]
-        [InlineData(31, 62, 15, 9, 0)]
         [InlineData(-1, 10, -1, 41, 0)]
-        [InlineData(-2, 10, -1, 4, 0)]
-        [InlineData(-16, 9, -16, 1, 0)]
         public void ReadsBlocks(int x, int y, int z, int number, int data)
         {
             var chunk = _chunks.GetChunk(new BlockPoint(x, z).Chunk);

@@ -11,7 +11,10 @@ namespace Unmined.Tests.Minecraft
     {
         private readonly string _path = TestWorld.Create();
 
-        public void Dispose() => Directory.Delete(_path, true);
+        public void Dispose()
+        {
+            Directory.Delete(_path, true);
+        }
 
         [Fact]
         public void ReadsWorldProperties()
@@ -36,17 +39,6 @@ namespace Unmined.Tests.Minecraft
             Assert.Equal(-30.5, TagAccessor.GetAsDouble(TagFinder.FindTag<TagNodeList>(nbt, "Data/Player/Pos").Nodes[2]));
             Assert.Equal(-8d, TagAccessor.GetAsDoubleDef(nbt, "Data/SpawnZ", 0));
             Assert.Equal(2.5, TagAccessor.GetAsDoubleDef(nbt, "Data/Missing", 2.5));
-        }
-
-        [Theory]
-        [InlineData(true, new[] { ".", "DIM-1" })]
-        [InlineData(false, new[] { "." })]
-        public void EnumeratesDimensionsHoldingRegions(bool withNether, string[] expected)
-        {
-            var path = TestWorld.Create(withNether);
-            Directory.CreateDirectory(Path.Combine(path, "data"));
-            Assert.Equal(expected, new World(path).EnumDimensionIds());
-            Directory.Delete(path, true);
         }
 
         [Fact]

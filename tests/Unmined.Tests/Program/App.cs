@@ -5,10 +5,8 @@ using Unmined.WpfApp;
 
 namespace Unmined.Tests.Program
 {
-    /// <summary>
-    /// The program's composition, made once as the start makes it, with the user's folders (XDG_DATA_HOME and
-    /// XDG_CONFIG_HOME, which Mono follows) in a new temporary folder.
-    /// </summary>
+    // The program's composition, made once as the start makes it, with the user's folders (XDG_DATA_HOME and
+    // XDG_CONFIG_HOME, which Mono follows) in a new temporary folder.
     internal static class App
     {
         static App()
@@ -31,7 +29,6 @@ namespace Unmined.Tests.Program
             return screen;
         }
 
-        /// <summary>Waits up to 30 s for background work to make the condition true.</summary>
         public static void WaitFor(Func<bool> condition)
         {
             var deadline = DateTime.Now.AddSeconds(30);

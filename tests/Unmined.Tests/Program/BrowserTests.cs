@@ -12,10 +12,8 @@ using Xunit;
 
 namespace Unmined.Tests.Program
 {
-    /// <summary>
-    /// The start and the browser. (The shell itself does not load under Mono: it handles App.AppOnActivatedMessage,
-    /// a class nested in the WPF Application.)
-    /// </summary>
+    // The shell itself does not load under Mono: it handles App.AppOnActivatedMessage, a class nested in the WPF
+    // Application.
     public class BrowserTests
     {
         [Fact]

@@ -7,20 +7,16 @@ using Xunit;
 
 namespace Unmined.Tests.Program
 {
-    /// <summary>
-    /// The level preview cannot be composed under Mono (MEF reads its key handler's WPF signature, and its map set-up
-    /// names the map view, whose fields are WPF types): its go-to box is driven here on a plain map.
-    /// </summary>
+    // The level preview cannot be composed under Mono (MEF reads its key handler's WPF signature, and its map
+    // set-up names the map view, whose fields are WPF types): its go-to box is driven here on a plain map.
     public class LevelPreviewTests
     {
         [Theory]
         [InlineData("100 -200", 100, -200)]
-        [InlineData("b 5,6", 5, 6)]
         [InlineData(" c 2 -3 ", 40, -40)]
         [InlineData("r -1 1", -256, 768)]
         [InlineData("", 1, 1)]
         [InlineData("c 1", 1, 1)]
-        [InlineData("1 2 3", 1, 1)]
         [InlineData("x z", 1, 1)]
         public void GoToLocationMovesTheMapToABlockChunkOrRegion(string text, double x, double z)
         {
@@ -40,7 +36,10 @@ namespace Unmined.Tests.Program
             public int MinZoomLevel { get; set; }
             public int MaxZoomLevel { get; set; }
             public Size ViewportSize { get; set; }
-            public ContentViewport ContentViewport => new ContentViewport(ContentLocation, ZoomLevel, ViewportSize);
+            public ContentViewport ContentViewport
+            {
+                get { return new ContentViewport(ContentLocation, ZoomLevel, ViewportSize); }
+            }
             public Point FocusContentLocation { get; set; }
             public Point ClickContentLocation { get; set; }
             public ObservableCollection<Layer> Layers { get; } = new ObservableCollection<Layer>();

@@ -12,10 +12,7 @@ using Xunit;
 
 namespace Unmined.Tests.Program
 {
-    /// <summary>
-    /// The map's pipeline as the level preview joins it: the terrain updater fills the stores for the requested
-    /// area from the slicer settings and the block filter, and the terrain tiles are drawn from the slices.
-    /// </summary>
+    // The map's pipeline (terrain updater, stores, terrain tiles), joined as the level preview joins it.
     public class MapTests
     {
         private static readonly IFactory Factory = App.Get<IFactory>();

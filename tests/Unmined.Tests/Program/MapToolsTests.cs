@@ -14,7 +14,7 @@ using Xunit;
 
 namespace Unmined.Tests.Program
 {
-    /// <summary>The map's sidebar screens, composed and given their parts as the sidebar gives them.</summary>
+    // The map's sidebar screens, composed and given their parts as the sidebar gives them.
     public class MapToolsTests
     {
         private static readonly ProjectDimension Dimension = App.Get<UnminedInstance>().GetProject(TestWorld.Create()).GetDimension(".");
@@ -66,7 +66,7 @@ namespace Unmined.Tests.Program
             var export = WebExport(folder);
             export.PropertyChanged += (sender, args) =>
             {
-                if (args.PropertyName == nameof(export.RenderProgress)) export.Abort();
+                if (args.PropertyName == "RenderProgress") export.Abort();
             };
 
             export.Generate();

@@ -9,10 +9,8 @@ using Xunit;
 
 namespace Unmined.Tests.Program
 {
-    /// <summary>
-    /// Screens that the program does not open, opened as a caller would. (The metapack blocks, the gradient editors,
-    /// the block list and the block finder hold or build WPF types and do not load or initialize under Mono.)
-    /// </summary>
+    // Screens that the program does not open, opened as a caller would. The metapack blocks, the gradient editors,
+    // the block list and the block finder hold or build WPF types and do not load or initialize under Mono.
     public class OtherScreensTests
     {
         private static readonly IFactory Factory = App.Get<IFactory>();
