@@ -187,6 +187,7 @@ namespace Unmined.WpfApp.TerrainMap
             var chunk = terrainLayer.DataSource.GetChunk(blockLocation.Chunk);
             if (chunk == null) return null;
             var dbBlock = chunk.GetBlocks(blockLocation).FirstOrDefault();
+            if (BlockInfoDictionary == null) return null;
             var blockInfo = BlockInfoDictionary.GetBlockInfo(dbBlock.Id, dbBlock.Data);
             return blockInfo;
         }

@@ -25,6 +25,7 @@ namespace Unmined.WpfControls.Map
 
         private readonly Dictionary<Tuple<TileLayer, int, int, int>, Tile> _tiles = new Dictionary<Tuple<TileLayer, int, int, int>, Tile>();
         private readonly List<TileSource> _tileSources = new List<TileSource>();
+        private readonly List<Layer> _layers = new List<Layer>();
         private Point _dragStart;
         private Point _dragStartLocation;
         private bool _dragMoved;
@@ -138,15 +139,14 @@ namespace Unmined.WpfControls.Map
         private void LayersOnCollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
         {
             foreach (var tileSource in _tileSources) tileSource.TilesChanged -= TileSourceOnTilesChanged;
+            foreach (var layer in _layers) layer.PropertyChanged -= LayerOnPropertyChanged;
             _tileSources.Clear();
+            _layers.Clear();
             _tiles.Clear();
             if (Map != null)
             {
-                foreach (var layer in Map.Layers)
-                {
-                    layer.PropertyChanged -= LayerOnPropertyChanged;
-                    layer.PropertyChanged += LayerOnPropertyChanged;
-                }
+                _layers.AddRange(Map.Layers);
+                foreach (var layer in _layers) layer.PropertyChanged += LayerOnPropertyChanged;
                 _tileSources.AddRange(Map.Layers.OfType<TileLayer>().Select(layer => layer.TileSource));
                 foreach (var tileSource in _tileSources) tileSource.TilesChanged += TileSourceOnTilesChanged;
             }
@@ -208,7 +208,7 @@ namespace Unmined.WpfControls.Map
 
             if (_tiles.Count > MaxCachedTiles)
             {
-                foreach (var key in _tiles.Keys.Where(key => !visible.Contains(key)).ToList())
+                foreach (var key in _tiles.Keys.Where(key => key.Item1 == layer && !visible.Contains(key)).ToList())
                 {
                     _tiles[key].Cancellation.Cancel();
                     _tiles.Remove(key);

@@ -242,7 +242,7 @@ namespace Unmined.WpfApp.Views.LevelPreview
                 if (string.IsNullOrWhiteSpace(d))
                 {
                     Map = null;
-                    MapView.Map = null;
+                    if (MapView != null) MapView.Map = null;
                     ProjectDimension = null;
                     TerrainLayer = null;
                     if (TerrainUpdater != null) TerrainUpdater.Stop();
@@ -318,6 +318,7 @@ namespace Unmined.WpfApp.Views.LevelPreview
                     Sidebar.TerrainRenderer = TerrainRenderer;
                 }
 
+                if (TerrainUpdater != null) TerrainUpdater.Stop();
                 TerrainUpdater = new TerrainUpdater(
                     ProjectDimension.Dimension, 
                     ProjectDimension.ChunkSource, 
@@ -347,6 +348,7 @@ namespace Unmined.WpfApp.Views.LevelPreview
 
         public void GoSeaLevel()
         {
+            if (ProjectDimension.SliceOptions.MaxY != 61) _lastYBeforeSeaLevel = ProjectDimension.SliceOptions.MaxY;
             ProjectDimension.SliceOptions.MaxY = 61;
         }
 

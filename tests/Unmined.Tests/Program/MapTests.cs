@@ -1,3 +1,4 @@
+using System.IO;
 using System.Linq;
 using System.Threading;
 using BizKit.Data.Model;
@@ -29,6 +30,14 @@ namespace Unmined.Tests.Program
                 App.WaitFor(() => TopY(slices, 0, 0) == 63);
                 Assert.Equal(63, TopY(slices, 0, 0));
                 Assert.NotEqual(default(System.DateTime), Dimension.DbStore.GetTileTimestamp(new IntPoint(0, 0)));
+
+                // unchanged settings give another updater the stored tile's hash
+                var again = new SliceStore(null);
+                var second = Start(slicer, Factory.Create<IBlockFilterOptions>(), again);
+                App.WaitFor(() => TopY(again, 0, 0) == 63);
+                var hash = again.GetTileHash(new IntPoint(0, 0));
+                second.Stop();
+                Assert.Equal(slices.GetTileHash(new IntPoint(0, 0)), hash);
 
                 slicer.MaxY = 40;
                 App.WaitFor(() => TopY(slices, 0, 0) == 19);
@@ -74,6 +83,25 @@ namespace Unmined.Tests.Program
             {
                 updater.Stop();
             }
+        }
+
+        [Fact]
+        public void TilesThatFailToReadLeaveTheUpdaterWorking()
+        {
+            var world = TestWorld.Create(false);
+            var header = File.ReadAllBytes(Path.Combine(world, "region", "r.0.0.mca")).Take(8192).ToArray();
+            for (var x = 1; x <= 16; x++)
+                File.WriteAllBytes(Path.Combine(world, "region", "r." + x + ".0.mca"), header);
+            var dimension = App.Get<UnminedInstance>().GetProject(world).GetDimension(".");
+            var slices = new SliceStore(null);
+            var updater = new TerrainUpdater(dimension.Dimension, dimension.ChunkSource, dimension.DbStore, slices, Slicer(), Factory.Create<IBlockFilterOptions>(), dimension.BlockInfoDictionary);
+            updater.Start();
+            updater.RequestedBlockRect = new BlockRect(0, 0, 17 * 512, 16);
+
+            App.WaitFor(() => TopY(slices, 0, 0) == 63);
+            var topY = TopY(slices, 0, 0);
+            updater.Stop();
+            Assert.Equal(63, topY);
         }
 
         [Fact]

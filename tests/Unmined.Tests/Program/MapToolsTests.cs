@@ -1,14 +1,18 @@
 using System.IO;
 using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
 using System.Windows;
 using BizKit.Data.Model;
 using Caliburn.Micro;
 using Unmined.Core.Instance;
 using Unmined.Core.Render.Terrain;
 using Unmined.Core.Stylesheets;
+using Unmined.Core.Tiles.Slice;
 using Unmined.Minecraft.Geometry;
 using Unmined.WpfApp.Screens.MapTools;
 using Unmined.WpfApp.Screens.MapTools.Export;
+using Unmined.WpfApp.TerrainMap;
 using Unmined.WpfControls.Map.Model;
 using Xunit;
 
@@ -64,6 +68,15 @@ namespace Unmined.Tests.Program
         {
             var folder = Path.Combine(Path.GetTempPath(), "unmined-web-" + System.Guid.NewGuid().ToString("N"));
             var export = WebExport(folder);
+            var scheduler = new ManualResetEventSlim();
+            for (var i = 0; i < System.Environment.ProcessorCount; i++)
+                Task.Factory.StartNew(scheduler.Wait, CancellationToken.None, TaskCreationOptions.None, TerrainTileSource.BackgroundTaskScheduler);
+            export.Generate();
+            export.Abort();
+            scheduler.Set();
+            App.WaitFor(() => !export.Generating);
+            Assert.False(export.Generating);
+
             export.PropertyChanged += (sender, args) =>
             {
                 if (args.PropertyName == "RenderProgress") export.Abort();
@@ -75,6 +88,19 @@ namespace Unmined.Tests.Program
             Assert.False(export.Done);
             Assert.Single(Directory.GetFiles(Path.Combine(folder, "tiles"), "*.jpg", SearchOption.AllDirectories));
             Assert.False(File.Exists(Path.Combine(folder, "index.html")));
+        }
+
+        [Fact]
+        public void TheImageExportIsSizedAndGivenTheSlices()
+        {
+            var sidebar = App.Get<WpfApp.Views.MapTools.MapSidebarViewModel>();
+            sidebar.SaveImage = App.Get<WpfApp.Views.MapTools.SaveImageViewModel>();
+            sidebar.SliceStore = new SliceStore(null);
+            Assert.Same(sidebar.SliceStore, sidebar.SaveImage.SliceStore);
+
+            var image = App.Get<SaveImageViewModel>();
+            image.RegionRect = new RegionRect(0, 0, 50, 50);
+            Assert.Equal(2621, image.MemoryRequired);
         }
 
         private static GoogleMapsViewModel WebExport(string folder)

@@ -222,6 +222,9 @@ namespace Unmined.WpfApp.Screens.LevelPreview
 
         public void GoSeaLevel()
         {
+            if (SlicerSettings.MaxY != 61) {
+                _lastYBeforeSeaLevel = SlicerSettings.MaxY;
+            }
             SlicerSettings.MaxY = 61;
         }
 

@@ -79,7 +79,6 @@ namespace Unmined.WpfApp.Screens.Stylesheets
                     TerrainGradient.PropertyChanged += TerrainGradientOnPropertyChanged;
                 }
                 NotifyOfPropertyChange(() => TerrainGradient);
-                Update();
                 Steps = TerrainGradient == null
                     ? null
                     : new BindableCollection<StylesheetGradientStepViewModel>(
@@ -90,6 +89,10 @@ namespace Unmined.WpfApp.Screens.Stylesheets
                             model.Step = step;
                             return model;
                         }));
+                if (IsInitialized)
+                {
+                    Update();
+                }
             }
         }
 

@@ -139,7 +139,7 @@ namespace Unmined.WpfApp.Screens.Stylesheets
                 max2 = 8;
             }
             min = min < 0 ? -max2 : 0;
-            max = max > 0 || min < 0 ? max2 : 0;
+            max = max2;
             var s = 255/(max - min);
             for (var i = 0; i < 256; i++)
             {

@@ -340,11 +340,16 @@ namespace Unmined.WpfApp.Views.MapTools
                                           }
                                           Done = true;
                                       }
+                                      catch (Exception e)
+                                      {
+                                          if (!cts.IsCancellationRequested)
+                                              System.Windows.Forms.MessageBox.Show(e.GetBaseException().Message, "Image export");
+                                      }
                                       finally
                                       {
                                           Generating = false;
                                       }
-                                  }, cts.Token, TaskCreationOptions.LongRunning, TerrainTileSource.BackgroundTaskScheduler);
+                                  }, CancellationToken.None, TaskCreationOptions.LongRunning, TerrainTileSource.BackgroundTaskScheduler);
         }
 
         protected override void OnDeactivate(bool close)

@@ -86,7 +86,7 @@ namespace Unmined.WpfApp.Views.Metapacks
             }
             var outputImage = new WriteableBitmap(32, 32, 96, 96, PixelFormats.Pbgra32, null);
             UnminedInstance.GlobalBlockRenderer.Render(outputImage, 0, 0, 32,
-                id, 0);
+                id, data ?? 0);
             return outputImage;
         }
     }

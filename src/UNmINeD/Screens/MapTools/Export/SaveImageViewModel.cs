@@ -206,7 +206,7 @@ namespace Unmined.WpfApp.Screens.MapTools.Export
             {
                 ImageWidth = RegionRect.ToChunkRect().ToBlockRect().Width;
                 ImageHeight = RegionRect.ToChunkRect().ToBlockRect().Height;
-                MemoryRequired = ImageWidth*ImageHeight*4/1000/1000;
+                MemoryRequired = (int)((long)ImageWidth*ImageHeight*4/1000/1000);
             }
         }
 
@@ -337,11 +337,16 @@ namespace Unmined.WpfApp.Screens.MapTools.Export
 
                                               Done = true;
                                           }
+                                          catch (Exception e)
+                                          {
+                                              if (!cts.IsCancellationRequested)
+                                                  System.Windows.Forms.MessageBox.Show(e.GetBaseException().Message, "Image export");
+                                          }
                                           finally
                                           {
                                               Generating = false;
                                           }
-                                      }, cts.Token, TaskCreationOptions.LongRunning, TerrainTileSource.BackgroundTaskScheduler);
+                                      }, CancellationToken.None, TaskCreationOptions.LongRunning, TerrainTileSource.BackgroundTaskScheduler);
         }
 
         public IBlockFilterOptions BlockFilterOptions { get; set; }

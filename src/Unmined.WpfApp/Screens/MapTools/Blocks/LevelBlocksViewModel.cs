@@ -68,7 +68,7 @@ namespace Unmined.WpfApp.Screens.MapTools.Blocks
             base.OnActivate();
 
             var itemsViewModel = ItemsViewModel;
-            itemsViewModel.CollectionView = await Task.Factory.StartNew(LoadCollectionView);
+            itemsViewModel.CollectionView = await Task.Factory.StartNew(LoadCollectionView, System.Threading.CancellationToken.None, TaskCreationOptions.None, TaskScheduler.FromCurrentSynchronizationContext());
         }
 
         protected override void OnInitialize()

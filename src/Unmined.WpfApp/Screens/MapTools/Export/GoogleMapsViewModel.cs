@@ -229,12 +229,17 @@ namespace Unmined.WpfApp.Screens.MapTools.Export
                     }
                     Done = true;
                 }
+                catch (Exception e)
+                {
+                    if (!GeneratorCts.IsCancellationRequested)
+                        System.Windows.Forms.MessageBox.Show(e.GetBaseException().Message, "Web export");
+                }
                 finally
                 {
                     Generating = false;
                 }
                 
-            }, GeneratorCts.Token, TaskCreationOptions.LongRunning, TerrainTileSource.BackgroundTaskScheduler);
+            }, CancellationToken.None, TaskCreationOptions.LongRunning, TerrainTileSource.BackgroundTaskScheduler);
         }
 
         public IBlockFilterOptions BlockFilterOptions { get; set; }
@@ -258,9 +263,11 @@ namespace Unmined.WpfApp.Screens.MapTools.Export
         private static void SaveResourceToFile(string resourceName, string fileName)
         {
             var assembly = Assembly.GetAssembly(typeof (MapTileGenerator));
-            var stream = assembly.GetManifestResourceStream(assembly.GetName().Name + "." + resourceName);
-            if (stream == null) throw new Exception(string.Format("Resource named {0} not found", resourceName));
-            File.WriteAllBytes(fileName, new BinaryReader(stream).ReadBytes((int) stream.Length));
+            using (var stream = assembly.GetManifestResourceStream(assembly.GetName().Name + "." + resourceName))
+            {
+                if (stream == null) throw new Exception(string.Format("Resource named {0} not found", resourceName));
+                File.WriteAllBytes(fileName, new BinaryReader(stream).ReadBytes((int) stream.Length));
+            }
         }
     }
 }

@@ -125,9 +125,16 @@ namespace Unmined.WpfApp.Screens.Browser.BrowserItems
                 {
                     items.Add(new MinecraftLevelBrowserItem(path));
                 }
-                else if (System.IO.Directory.EnumerateDirectories(path, "*.*").Any())
+                else
                 {
-                    items.Add(new FolderBrowserItem(path));
+                    try
+                    {
+                        if (System.IO.Directory.EnumerateDirectories(path, "*.*").Any())
+                            items.Add(new FolderBrowserItem(path));
+                    }
+                    catch (System.UnauthorizedAccessException)
+                    {
+                    }
                 }
             }
 

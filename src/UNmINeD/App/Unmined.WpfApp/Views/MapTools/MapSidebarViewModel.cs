@@ -105,7 +105,7 @@ namespace Unmined.WpfApp.Views.MapTools
 				if(GoogleMaps != null)
 					GoogleMaps.RendererOptions = TerrainRenderer.Options;
 			}
-			if(propertyName == "DataSource")
+			if(propertyName == "SliceStore")
 			{
 				if(SaveImage != null)
 					SaveImage.SliceStore = SliceStore;

@@ -141,7 +141,7 @@ namespace Unmined.WpfApp.Views.Stylesheets
                 m = minRange;
 
             min = min < 0 ? -m : 0;
-            max = (max > 0 || min < 0) ? m : 0;
+            max = m;
 
             var k = 255/(max - min);
 

@@ -241,8 +241,8 @@ namespace Unmined.WpfApp.TerrainMap
                 binaryWriter.Write(filtered);
             binaryWriter.Flush();
             memoryStream.Seek(0, SeekOrigin.Begin);
-            var hmacsha256 = new HMACSHA256();
-            _sliceTileGeneratorOptionsHash = hmacsha256.ComputeHash(memoryStream);
+            var sha256 = SHA256.Create();
+            _sliceTileGeneratorOptionsHash = sha256.ComputeHash(memoryStream);
         }
 
         private void OnSliceOptionsPropertyChanged(object sender, PropertyChangedEventArgs propertyChangedEventArgs)
@@ -289,7 +289,7 @@ namespace Unmined.WpfApp.TerrainMap
                             Monitor.Enter(_lock);
                         }
                     }
-                    catch (OperationCanceledException)
+                    catch (Exception)
                     {
                         continue;
                     }

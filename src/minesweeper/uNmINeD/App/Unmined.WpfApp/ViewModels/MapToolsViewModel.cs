@@ -260,11 +260,16 @@ namespace Unmined.WpfApp.Views.MapTools
                     }
                     Done = true;
                 }
+                catch(Exception e)
+                {
+                    if(!GeneratorCts.IsCancellationRequested)
+                        System.Windows.Forms.MessageBox.Show(e.GetBaseException().Message, "Web export");
+                }
                 finally
                 {
                     Generating = false;
                 }
-            }, GeneratorCts.Token, TaskCreationOptions.LongRunning,
+            }, CancellationToken.None, TaskCreationOptions.LongRunning,
                 TerrainTileSource.BackgroundTaskScheduler);
         }
 
@@ -282,10 +287,12 @@ namespace Unmined.WpfApp.Views.MapTools
         private static void SaveResourceToFile(string resourceName, string fileName)
         {
             Assembly a = Assembly.GetAssembly(typeof (MapTileGenerator));
-            Stream stream = a.GetManifestResourceStream(a.GetName().Name + "." + resourceName);
-            if(stream == null)
-                throw new Exception(string.Format("Resource named {0} not found", resourceName));
-            File.WriteAllBytes(fileName, new BinaryReader(stream).ReadBytes((int) (stream.Length)));
+            using(Stream stream = a.GetManifestResourceStream(a.GetName().Name + "." + resourceName))
+            {
+                if(stream == null)
+                    throw new Exception(string.Format("Resource named {0} not found", resourceName));
+                File.WriteAllBytes(fileName, new BinaryReader(stream).ReadBytes((int) (stream.Length)));
+            }
         }
     }
 }
