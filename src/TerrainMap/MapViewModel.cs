@@ -181,13 +181,13 @@ namespace Unmined.WpfApp.TerrainMap
 
         public BlockInfo GetBlockInfo(BlockPoint blockLocation)
         {
+            if (BlockInfoDictionary == null) return null;
             var terrainLayer = Map == null ? null : Map.Layers.FirstOrDefault(layer => layer is TerrainLayer) as TerrainLayer;
             if (terrainLayer == null) return null;
 
             var chunk = terrainLayer.DataSource.GetChunk(blockLocation.Chunk);
             if (chunk == null) return null;
             var dbBlock = chunk.GetBlocks(blockLocation).FirstOrDefault();
-            if (BlockInfoDictionary == null) return null;
             var blockInfo = BlockInfoDictionary.GetBlockInfo(dbBlock.Id, dbBlock.Data);
             return blockInfo;
         }
