@@ -58,7 +58,8 @@ namespace Unmined.WpfApp.Screens.Stylesheets
             switch (propertyName)
             {
                 case "StepPosition":
-                    Step.Position = StepPosition;
+                    if ((int) Step.Position != StepPosition)
+                        Step.Position = StepPosition;
                     break;
             }
         }

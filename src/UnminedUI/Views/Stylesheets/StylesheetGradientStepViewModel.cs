@@ -57,7 +57,7 @@ namespace Unmined.WpfApp.Views.Stylesheets
         public override void NotifyOfPropertyChange(string propertyName = null)
         {
             base.NotifyOfPropertyChange(propertyName);
-            if(propertyName == "StepPosition")
+            if(propertyName == "StepPosition" && (int) Step.Position != StepPosition)
             {
                 Step.Position = (double)this.StepPosition;
             }
