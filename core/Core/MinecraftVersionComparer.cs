@@ -22,10 +22,8 @@ namespace Unmined.Core
 
                 if (index < token.Length)
                 {
-                    var value1 = token.Substring(0, index);
-                    yield return value1;
-                    var value2 = token.Substring(index);
-                    yield return value2;
+                    yield return token.Substring(0, index);
+                    yield return token.Substring(index);
                 }
                 else
                 {
