@@ -18,9 +18,9 @@ namespace Unmined.Core.Tiles.Db
                 if (chunk == null)
                     continue;
                 var origin = chunkPoint.ToBlockRect();
-                for (var z = 0; z < 16; z++)
+                for (var z = 0; z < Grid.ChunkSize; z++)
                 {
-                    for (var x = 0; x < 16; x++)
+                    for (var x = 0; x < Grid.ChunkSize; x++)
                     {
                         blocks.Clear();
                         for (var y = chunk.HeightLimit - 1; y >= 0; y--)
