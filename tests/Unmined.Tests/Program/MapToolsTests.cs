@@ -68,12 +68,12 @@ namespace Unmined.Tests.Program
         {
             var folder = Path.Combine(Path.GetTempPath(), "unmined-web-" + System.Guid.NewGuid().ToString("N"));
             var export = WebExport(folder);
-            var scheduler = new ManualResetEventSlim();
+            var gate = new ManualResetEventSlim();
             for (var i = 0; i < System.Environment.ProcessorCount; i++)
-                Task.Factory.StartNew(scheduler.Wait, CancellationToken.None, TaskCreationOptions.None, TerrainTileSource.BackgroundTaskScheduler);
+                Task.Factory.StartNew(gate.Wait, CancellationToken.None, TaskCreationOptions.None, TerrainTileSource.BackgroundTaskScheduler);
             export.Generate();
             export.Abort();
-            scheduler.Set();
+            gate.Set();
             App.WaitFor(() => !export.Generating);
             Assert.False(export.Generating);
 
