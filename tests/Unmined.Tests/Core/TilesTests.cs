@@ -63,12 +63,12 @@ namespace Unmined.Tests.Core
             var location = new IntPoint(0, -1);
             var area = location.ToBlockRect(store.TileSize);
             var chunk = new ChunkPoint(3, -2);
-            var source = new DateTime(2020, 1, 2);
+            var timestamp = new DateTime(2020, 1, 2);
             var hash = new byte[] { 1, 2 };
             var updates = 0;
             store.Updated += (sender, rect) => updates += rect.Equals(area.ToChunkRect()) ? 1 : 100;
-            Func<byte[], bool> needsSlice = h => store.GetTileTimestamp(location) != source || !store.GetTileHash(location).SequenceEqual(h);
-            Action set = () => store.SetTile(location, SliceTileGenerator.Generate(new ChunkRect(0, 0, 1, 1), Db, new SliceTileGeneratorOptions(), CancellationToken.None), source, hash);
+            Func<byte[], bool> needsSlice = h => store.GetTileTimestamp(location) != timestamp || !store.GetTileHash(location).SequenceEqual(h);
+            Action set = () => store.SetTile(location, SliceTileGenerator.Generate(new ChunkRect(0, 0, 1, 1), Db, new SliceTileGeneratorOptions(), CancellationToken.None), timestamp, hash);
 
             Assert.True(needsSlice(hash));
             store.HoldArea(area);
@@ -76,7 +76,7 @@ namespace Unmined.Tests.Core
             set();
             Assert.False(needsSlice(hash));
             Assert.True(needsSlice(new byte[] { 3 }));
-            Assert.Equal(source, store.GetChunkTimestamp(chunk));
+            Assert.Equal(timestamp, store.GetChunkTimestamp(chunk));
             Assert.NotNull(store.GetChunk(chunk));
             store.Flush();
             Assert.True(needsSlice(hash));
