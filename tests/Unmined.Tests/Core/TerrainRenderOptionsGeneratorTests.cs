@@ -34,7 +34,7 @@ namespace Unmined.Tests.Core
         }
 
         [Fact]
-        public void AirAndUnknownBlocksAreTransparentUncoveredOnesGrey()
+        public void AirAndUnknownBlocksAreTransparentUnstyledOnesGrey()
         {
             Assert.Equal(0, _options.SurfaceBlocks[0 * 16 + 0]);
             Assert.Equal(0, _options.SurfaceBlocks[217 * 16 + 3]);
