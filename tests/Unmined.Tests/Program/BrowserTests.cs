@@ -19,10 +19,10 @@ namespace Unmined.Tests.Program
         [Fact]
         public void TheBrowserStartsOnTheWelcomeScreenWithTheSharedParts()
         {
-            var browser = App.Activate(App.Get<BrowserViewModel>());
+            var browser = Composition.Activate(Composition.Get<BrowserViewModel>());
 
-            Assert.Same(App.Get<IFactory>(), browser.Factory);
-            Assert.Same(App.Get<UnminedInstance>(), App.Get<LevelViewModel>().UnminedInstance);
+            Assert.Same(Composition.Get<IFactory>(), browser.Factory);
+            Assert.Same(Composition.Get<UnminedInstance>(), Composition.Get<LevelViewModel>().UnminedInstance);
             var welcome = Assert.IsType<WelcomeViewModel>(browser.ActiveItem);
             Assert.True(welcome.IsActive);
             var version = typeof(AppBootstrapper).Assembly.GetName().Version;
@@ -33,7 +33,7 @@ namespace Unmined.Tests.Program
         [Fact]
         public void RegisteredFoldersAreKeptInTheSettingsFileAcrossAStart()
         {
-            var first = App.Activate(App.Get<BrowserViewModel>());
+            var first = Composition.Activate(Composition.Get<BrowserViewModel>());
             var saves = Assert.Single(first.BrowserSettings.RegisteredFolders);
             Assert.Equal("(Minecraft saves)", saves.DisplayName);
             Assert.False(first.CanAddMinecraftSaveFolder);
@@ -43,7 +43,7 @@ namespace Unmined.Tests.Program
             first.BrowserSettings.RegisteredFolders.Add(Folder("Worlds", "/worlds"));
             ((IDeactivate)first).Deactivate(true);
 
-            var second = App.Activate(App.Get<BrowserViewModel>());
+            var second = Composition.Activate(Composition.Get<BrowserViewModel>());
             var item = Assert.Single(second.Items);
             Assert.Equal("Worlds", item.DisplayName);
             Assert.Equal("/worlds", item.FullPathName);
@@ -56,7 +56,7 @@ namespace Unmined.Tests.Program
             Directory.CreateDirectory(Path.Combine(folder, "Other", "Inside"));
             Directory.Move(TestWorld.Create(), Path.Combine(folder, "Alpha"));
             Directory.Move(TestWorld.Create(false), Path.Combine(folder, "Beta"));
-            var browser = App.Activate(App.Get<BrowserViewModel>());
+            var browser = Composition.Activate(Composition.Get<BrowserViewModel>());
             ((IDeactivate)browser).Deactivate(false);
             browser.BrowserSettings.RegisteredFolders.Add(Folder("Worlds", folder));
             var worlds = browser.Items.Single(item => item.FullPathName == folder);
@@ -85,7 +85,7 @@ namespace Unmined.Tests.Program
 
         private static IRegisteredFolder Folder(string displayName, string pathName)
         {
-            var folder = App.Get<IFactory>().Create<IRegisteredFolder>();
+            var folder = Composition.Get<IFactory>().Create<IRegisteredFolder>();
             folder.DisplayName = displayName;
             folder.PathName = pathName;
             return folder;

@@ -16,8 +16,8 @@ namespace Unmined.Tests.Program
     // The map's pipeline (terrain updater, stores, terrain tiles), joined as the level preview joins it.
     public class MapTests
     {
-        private static readonly IFactory Factory = App.Get<IFactory>();
-        private static readonly ProjectDimension Dimension = App.Get<UnminedInstance>().GetProject(TestWorld.Create()).GetDimension(".");
+        private static readonly IFactory Factory = Composition.Get<IFactory>();
+        private static readonly ProjectDimension Dimension = Composition.Get<UnminedInstance>().GetProject(TestWorld.Create()).GetDimension(".");
 
         [Fact]
         public void TheUpdaterSlicesTheRequestedAreaAndSlicesAgainWhenTheCutMoves()
@@ -27,20 +27,20 @@ namespace Unmined.Tests.Program
             var updater = Start(slicer, Factory.Create<IBlockFilterOptions>(), slices);
             try
             {
-                App.WaitFor(() => TopY(slices, 0, 0) == 63);
+                Composition.WaitFor(() => TopY(slices, 0, 0) == 63);
                 Assert.Equal(63, TopY(slices, 0, 0));
                 Assert.NotEqual(default(System.DateTime), Dimension.DbStore.GetTileTimestamp(new IntPoint(0, 0)));
 
                 // unchanged settings give another updater the stored tile's hash
                 var again = new SliceStore(null);
                 var second = Start(slicer, Factory.Create<IBlockFilterOptions>(), again);
-                App.WaitFor(() => TopY(again, 0, 0) == 63);
+                Composition.WaitFor(() => TopY(again, 0, 0) == 63);
                 var hash = again.GetTileHash(new IntPoint(0, 0));
                 second.Stop();
                 Assert.Equal(slices.GetTileHash(new IntPoint(0, 0)), hash);
 
                 slicer.MaxY = 40;
-                App.WaitFor(() => TopY(slices, 0, 0) == 19);
+                Composition.WaitFor(() => TopY(slices, 0, 0) == 19);
                 Assert.Equal(19, TopY(slices, 0, 0));
             }
             finally
@@ -57,23 +57,23 @@ namespace Unmined.Tests.Program
             var updater = Start(Slicer(), filter, slices);
             try
             {
-                App.WaitFor(() => TopY(slices, 4, 4) == 64);
+                Composition.WaitFor(() => TopY(slices, 4, 4) == 64);
                 filter.IsEnabled = true;
                 var item = Factory.Create<IBlockFilterItem>();
                 item.FilterText = "#terrain.vegetation";
                 filter.Items.Add(item);
-                App.WaitFor(() => TopY(slices, 4, 4) == 63);
+                Composition.WaitFor(() => TopY(slices, 4, 4) == 63);
                 Assert.Equal(63, TopY(slices, 4, 4));
 
                 item.FilterText = "minecraft:torch";
-                App.WaitFor(() => TopY(slices, 4, 4) == 64 && TopY(slices, 2, 3) == 63);
+                Composition.WaitFor(() => TopY(slices, 4, 4) == 64 && TopY(slices, 2, 3) == 63);
                 Assert.Equal(new[] { 64, 63 }, new[] { TopY(slices, 4, 4), TopY(slices, 2, 3) });
 
                 item.IsEnabled = true;
-                App.WaitFor(() => TopY(slices, 2, 3) == 64);
+                Composition.WaitFor(() => TopY(slices, 2, 3) == 64);
                 Assert.Equal(64, TopY(slices, 2, 3));
 
-                var itemViewModel = App.Get<BlockFilterItemViewModel>();
+                var itemViewModel = Composition.Get<BlockFilterItemViewModel>();
                 itemViewModel.BlockFilterOptions = filter;
                 itemViewModel.BlockFilterItem = item;
                 itemViewModel.Remove();
@@ -92,13 +92,13 @@ namespace Unmined.Tests.Program
             var header = File.ReadAllBytes(Path.Combine(world, "region", "r.0.0.mca")).Take(8192).ToArray();
             for (var x = 1; x <= 16; x++)
                 File.WriteAllBytes(Path.Combine(world, "region", "r." + x + ".0.mca"), header);
-            var dimension = App.Get<UnminedInstance>().GetProject(world).GetDimension(".");
+            var dimension = Composition.Get<UnminedInstance>().GetProject(world).GetDimension(".");
             var slices = new SliceStore(null);
             var updater = new TerrainUpdater(dimension.Dimension, dimension.ChunkSource, dimension.DbStore, slices, Slicer(), Factory.Create<IBlockFilterOptions>(), dimension.BlockInfoDictionary);
             updater.Start();
             updater.RequestedBlockRect = new BlockRect(0, 0, 17 * 512, 16);
 
-            App.WaitFor(() => TopY(slices, 0, 0) == 63);
+            Composition.WaitFor(() => TopY(slices, 0, 0) == 63);
             var topY = TopY(slices, 0, 0);
             updater.Stop();
             Assert.Equal(63, topY);
@@ -109,9 +109,9 @@ namespace Unmined.Tests.Program
         {
             var slices = new SliceStore(null);
             var updater = Start(Slicer(), Factory.Create<IBlockFilterOptions>(), slices);
-            App.WaitFor(() => TopY(slices, 16, 0) == 62);
+            Composition.WaitFor(() => TopY(slices, 16, 0) == 62);
             var generator = new TerrainRenderOptionsGenerator(Dimension.BlockInfoDictionary, Factory, Factory.Create<IRendererSettings>());
-            generator.WithStyleSheets(App.Get<UnminedInstance>().GlobalStylesheetStore.Items.Select(entity => entity.Entity));
+            generator.WithStyleSheets(Composition.Get<UnminedInstance>().GlobalStylesheetStore.Items.Select(entity => entity.Entity));
             var tiles = new TerrainTileSource(slices, Dimension.ChunkSource, 256, new TerrainRenderer { Options = generator.Generate() }, null);
             var changes = 0;
             tiles.TilesChanged += (sender, args) => changes++;

@@ -21,16 +21,16 @@ namespace Unmined.Tests.Program
     // The map's sidebar screens, composed and given their parts as the sidebar gives them.
     public class MapToolsTests
     {
-        private static readonly ProjectDimension Dimension = App.Get<UnminedInstance>().GetProject(TestWorld.Create()).GetDimension(".");
+        private static readonly ProjectDimension Dimension = Composition.Get<UnminedInstance>().GetProject(TestWorld.Create()).GetDimension(".");
 
         [Fact]
         public void TheNavigationPanelShowsTheWorldAndGoesToItsPlaces()
         {
             var map = new Map { ContentLocation = new Point(-1.5, 600) };
-            var navigation = App.Get<MapNavigationViewModel>();
+            var navigation = Composition.Get<MapNavigationViewModel>();
             navigation.Map = map;
             navigation.ProjectDimension = Dimension;
-            App.Activate(navigation);
+            Composition.Activate(navigation);
 
             Assert.Equal(new BlockPoint(-2, 600), navigation.BlockPosition);
             Assert.Equal(new ChunkPoint(-1, 37), navigation.ChunkPosition);
@@ -49,7 +49,7 @@ namespace Unmined.Tests.Program
             var export = WebExport(folder);
 
             export.Generate();
-            App.WaitFor(() => !export.Generating);
+            Composition.WaitFor(() => !export.Generating);
 
             Assert.True(export.Done);
             var tiles = Directory.GetFiles(Path.Combine(folder, "tiles"), "*.jpg", SearchOption.AllDirectories);
@@ -74,7 +74,7 @@ namespace Unmined.Tests.Program
             export.Generate();
             export.Abort();
             gate.Set();
-            App.WaitFor(() => !export.Generating);
+            Composition.WaitFor(() => !export.Generating);
             Assert.False(export.Generating);
 
             export.PropertyChanged += (sender, args) =>
@@ -83,7 +83,7 @@ namespace Unmined.Tests.Program
             };
 
             export.Generate();
-            App.WaitFor(() => !export.Generating);
+            Composition.WaitFor(() => !export.Generating);
 
             Assert.False(export.Done);
             Assert.Single(Directory.GetFiles(Path.Combine(folder, "tiles"), "*.jpg", SearchOption.AllDirectories));
@@ -93,26 +93,26 @@ namespace Unmined.Tests.Program
         [Fact]
         public void TheImageExportIsSizedAndGivenTheSlices()
         {
-            var sidebar = App.Get<WpfApp.Views.MapTools.MapSidebarViewModel>();
-            sidebar.SaveImage = App.Get<WpfApp.Views.MapTools.SaveImageViewModel>();
+            var sidebar = Composition.Get<WpfApp.Views.MapTools.MapSidebarViewModel>();
+            sidebar.SaveImage = Composition.Get<WpfApp.Views.MapTools.SaveImageViewModel>();
             sidebar.SliceStore = new SliceStore(null);
             Assert.Same(sidebar.SliceStore, sidebar.SaveImage.SliceStore);
 
-            var image = App.Get<SaveImageViewModel>();
+            var image = Composition.Get<SaveImageViewModel>();
             image.RegionRect = new RegionRect(0, 0, 50, 50);
             Assert.Equal(2621, image.MemoryRequired);
         }
 
         private static GoogleMapsViewModel WebExport(string folder)
         {
-            var factory = App.Get<IFactory>();
+            var factory = Composition.Get<IFactory>();
             var generator = new TerrainRenderOptionsGenerator(Dimension.BlockInfoDictionary, factory, factory.Create<IRendererSettings>());
-            var export = App.Get<GoogleMapsViewModel>();
+            var export = Composition.Get<GoogleMapsViewModel>();
             export.ProjectDimension = Dimension;
             export.SlicerSettings = Dimension.SliceOptions;
             export.BlockFilterOptions = factory.Create<IBlockFilterOptions>();
             export.TerrainRenderer = new TerrainRenderer { Options = generator.Generate() };
-            App.Activate(export);
+            Composition.Activate(export);
             export.MinZoom = 1;
             export.OutputFolder = folder;
             return export;

@@ -13,7 +13,7 @@ namespace Unmined.Tests.Program
     // the block list and the block finder hold or build WPF types and do not load or initialize under Mono.
     public class OtherScreensTests
     {
-        private static readonly IFactory Factory = App.Get<IFactory>();
+        private static readonly IFactory Factory = Composition.Get<IFactory>();
 
         [Fact]
         public void AStylesheetColourIsEditedThroughTheColourPickerAndDeleted()
@@ -24,16 +24,16 @@ namespace Unmined.Tests.Program
             stylesheet.Colors.Add(red);
             stylesheet.Colors.Add(grey);
 
-            var editor = App.Get<StylesheetColorViewModel>();
+            var editor = Composition.Get<StylesheetColorViewModel>();
             editor.TerrainColor = red;
-            App.Activate(editor);
+            Composition.Activate(editor);
             Assert.Equal(new[] { 0, 100, 50 }, new[] { editor.ColorPicker.Hue, editor.ColorPicker.Saturation, editor.ColorPicker.Lightness });
             Assert.Equal("#ff0000", editor.Color);
             editor.ColorPicker.Hue = 120;
             Assert.Equal(120, red.Hue);
             Assert.Equal("#00ff00", editor.Color);
 
-            var colors = App.Get<StylesheetColorsViewModel>();
+            var colors = Composition.Get<StylesheetColorsViewModel>();
             colors.Stylesheet = stylesheet;
             colors.SelectedItems = new[] { red };
             colors.DeleteItems();
@@ -50,7 +50,7 @@ namespace Unmined.Tests.Program
                 File.WriteAllText(Path.Combine(versions, version, version + ".jar"), "");
             }
 
-            var settings = App.Activate(App.Get<SettingsViewModel>());
+            var settings = Composition.Activate(Composition.Get<SettingsViewModel>());
             settings.SelectedItem = settings.Items.Single();
 
             var textures = Assert.IsType<TextureSettingsViewModel>(settings.ActiveItem);

@@ -7,14 +7,14 @@ namespace Unmined.Tests.Program
 {
     // The program's composition, made once as the start makes it, with the user's folders (XDG_DATA_HOME and
     // XDG_CONFIG_HOME, which Mono follows) in a new temporary folder.
-    internal static class App
+    internal static class Composition
     {
-        static App()
+        static Composition()
         {
             var userFolder = Path.Combine(Path.GetTempPath(), "unmined-user-" + Guid.NewGuid().ToString("N"));
             Environment.SetEnvironmentVariable("XDG_DATA_HOME", Path.Combine(userFolder, "local"));
             Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(userFolder, "roaming"));
-            var binFolder = Path.GetDirectoryName(new Uri(typeof(App).Assembly.CodeBase).LocalPath);
+            var binFolder = Path.GetDirectoryName(new Uri(typeof(Composition).Assembly.CodeBase).LocalPath);
             AppBootstrapper.Compose(Path.Combine(binFolder, "Data"));
         }
 
