@@ -11,7 +11,7 @@ namespace Unmined.Core.Stylesheets
 {
     public class TerrainRenderOptionsGenerator
     {
-        private static readonly RgbColor UncoveredColor = new RgbColor(128, 128, 128);
+        private static readonly RgbColor UnstyledColor = new RgbColor(128, 128, 128);
 
         private readonly IBlockInfoDictionary _blockInfoDictionary;
         private readonly IRendererSettings _rendererSettings;
@@ -54,7 +54,7 @@ namespace Unmined.Core.Stylesheets
                 RgbColor color;
                 if (item == null || !LookupColor(item.BaseColorId, resolver, out color))
                 {
-                    color = UncoveredColor;
+                    color = UnstyledColor;
                 }
 
                 var underground = options.DarkUnderground ? new RgbColor(color.Red / 2, color.Green / 2, color.Blue / 2) : color;
