@@ -41,7 +41,6 @@ namespace Unmined.WpfApp.TerrainMap
         #region Constructors
 
         public MapViewModel()
-            : base()
         {
             _focusContentLocationTimer = new DispatcherTimer(
                 TimeSpan.FromMilliseconds(20),
@@ -188,8 +187,7 @@ namespace Unmined.WpfApp.TerrainMap
             var chunk = terrainLayer.DataSource.GetChunk(blockLocation.Chunk);
             if (chunk == null) return null;
             var dbBlock = chunk.GetBlocks(blockLocation).FirstOrDefault();
-            var blockInfo = BlockInfoDictionary.GetBlockInfo(dbBlock.Id, dbBlock.Data);
-            return blockInfo;
+            return BlockInfoDictionary.GetBlockInfo(dbBlock.Id, dbBlock.Data);
         }
 
 
@@ -200,8 +198,7 @@ namespace Unmined.WpfApp.TerrainMap
 
             var chunk = terrainLayer.DataSource.GetChunk(blockLocation.Chunk);
             if (chunk == null) return -1;
-            var nonAirY = chunk.GetTopY(blockLocation);
-            return nonAirY;
+            return chunk.GetTopY(blockLocation);
         }
 
         public void CopyBlockNumber()
@@ -349,16 +346,7 @@ namespace Unmined.WpfApp.TerrainMap
                 {                    
                     FocusedBlockName = "(?)";
                     FocusedBlockImage = null;
-                    var dictionary = BlockInfoDictionary as BlockInfoDictionary;
-                    if (dictionary == null)
-                    {
-                        FocusedBlockTextId = "(?)";
-                    }
-                    else
-                    {
-                        FocusedBlockTextId = "(?)";
-                    }
-                    
+                    FocusedBlockTextId = "(?)";
                 }
                 else
                 {
