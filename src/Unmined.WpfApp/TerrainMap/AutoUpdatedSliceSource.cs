@@ -41,17 +41,16 @@ namespace Unmined.WpfApp.TerrainMap
         {
             // First get from cache, then compare timestamps with (maybe) old dbs, then regenerate if necessary.
 
-            var chunkBlockOrigin = chunkLocation.ToBlockRect();
-            var sliceTileX = chunkBlockOrigin.ToIntRect(SliceStore.TileSize);
-            var tileChunkRect = sliceTileX.ToBlockRect(SliceStore.TileSize).ToChunkRect();
+            var chunkBlockRect = chunkLocation.ToBlockRect();
+            var sliceTileRect = chunkBlockRect.ToIntRect(SliceStore.TileSize);
+            var tileChunkRect = sliceTileRect.ToBlockRect(SliceStore.TileSize).ToChunkRect();
             if (!DbSource.HasChunks(tileChunkRect)) return null;
 
             var chunkTimestamp = DbSource.GetChunkTimestamp(chunkLocation);
 
             if (SliceStore.GetChunkTimestamp(chunkLocation) == chunkTimestamp)
             {
-                var fromCache = SliceStore.GetChunk(chunkLocation);
-                return fromCache;
+                return SliceStore.GetChunk(chunkLocation);
             }
 
             SliceTile toReturn;
@@ -71,14 +70,12 @@ namespace Unmined.WpfApp.TerrainMap
 
         public DateTime GetChunkTimestamp(ChunkPoint chunkLocation)
         {
-            var ts = DbSource.GetChunkTimestamp(chunkLocation);
-            return ts;
+            return DbSource.GetChunkTimestamp(chunkLocation);
         }
 
         public bool HasChunk(ChunkPoint chunkLocation)
         {
-            var inSource =  DbSource.HasChunk(chunkLocation);
-            return inSource;
+            return DbSource.HasChunk(chunkLocation);
         }
 
         public bool HasChunks(ChunkRect chunkRect)

@@ -192,8 +192,8 @@ namespace Unmined.WpfApp.TerrainMap
             lock (_lock)
             {
                 // Regenerate tiles while the filter is enabled or when it has been switched on or off
-                var bfo = BlockFilterOptions.IsEnabled;
-                if (bfo || _sliceTileGeneratorOptions.IsFilterEnabled != bfo)
+                var isFilterEnabled = BlockFilterOptions.IsEnabled;
+                if (isFilterEnabled || _sliceTileGeneratorOptions.IsFilterEnabled != isFilterEnabled)
                 {
                     GenerateSliceOptions();
                     SliceStore.Flush();
@@ -211,17 +211,17 @@ namespace Unmined.WpfApp.TerrainMap
             lock (_lock) Monitor.PulseAll(_lock);
         }
 
-        private void Dequeue(IntPoint regionPoint)
+        private void Dequeue(IntPoint tilePoint)
         {
-            _tileQueue.Remove(regionPoint);
+            _tileQueue.Remove(tilePoint);
             CancellationTokenSource cts;
-            if (_tilesInUpdate.TryGetValue(regionPoint, out cts))
+            if (_tilesInUpdate.TryGetValue(tilePoint, out cts))
                 cts.Cancel();
         }
 
-        private void Enqueue(IntPoint regionPoint)
+        private void Enqueue(IntPoint tilePoint)
         {
-            _tileQueue.Add(regionPoint);
+            _tileQueue.Add(tilePoint);
             Monitor.Pulse(_lock);
         }
 
@@ -304,52 +304,52 @@ namespace Unmined.WpfApp.TerrainMap
         private void UpdateTile(IntPoint tileLocation, CancellationToken ct)
         {
             var regionSource = RegionSource;
-            var dbDatabase = DbStore;
-            var sliceDatabase = SliceStore;
+            var dbStore = DbStore;
+            var sliceStore = SliceStore;
             var dataSource = DataSource;
-            if (regionSource == null || dbDatabase == null || sliceDatabase == null || dataSource == null)
+            if (regionSource == null || dbStore == null || sliceStore == null || dataSource == null)
             {
                 return;
             }
-            var sourceTimestamp = regionSource.GetRegionTimestamp(tileLocation.ToBlockRect(dbDatabase.TileSize).TopLeft.Region);
-            if (!regionSource.HasRegion(tileLocation.ToBlockRect(dbDatabase.TileSize).TopLeft.Region))
+            var sourceTimestamp = regionSource.GetRegionTimestamp(tileLocation.ToBlockRect(dbStore.TileSize).TopLeft.Region);
+            if (!regionSource.HasRegion(tileLocation.ToBlockRect(dbStore.TileSize).TopLeft.Region))
             {
-                dbDatabase.RemoveTile(tileLocation);
-                sliceDatabase.RemoveTile(tileLocation);
+                dbStore.RemoveTile(tileLocation);
+                sliceStore.RemoveTile(tileLocation);
                 return;
             }
 
-            dbDatabase.HoldArea(tileLocation.ToBlockRect(dbDatabase.TileSize));
+            dbStore.HoldArea(tileLocation.ToBlockRect(dbStore.TileSize));
             try
             {
                 byte[] sliceTileGeneratorOptionsHash;
                 lock (_lock)
                     sliceTileGeneratorOptionsHash = _sliceTileGeneratorOptionsHash;
-                if (sliceDatabase.GetTileTimestamp(tileLocation) != sourceTimestamp
-                    || !sliceDatabase.GetTileHash(tileLocation).SequenceEqual(sliceTileGeneratorOptionsHash))
+                if (sliceStore.GetTileTimestamp(tileLocation) != sourceTimestamp
+                    || !sliceStore.GetTileHash(tileLocation).SequenceEqual(sliceTileGeneratorOptionsHash))
                 {
-                    if (dbDatabase.GetTileTimestamp(tileLocation) != sourceTimestamp)
+                    if (dbStore.GetTileTimestamp(tileLocation) != sourceTimestamp)
                     {
-                        (regionSource as ICache).HoldArea(tileLocation.ToBlockRect(dbDatabase.TileSize));
+                        (regionSource as ICache).HoldArea(tileLocation.ToBlockRect(dbStore.TileSize));
                         try
                         {
-                            var dbLocation = tileLocation.ToBlockRect(dbDatabase.TileSize);
+                            var dbLocation = tileLocation.ToBlockRect(dbStore.TileSize);
                             var dbTile = DbAreaGenerator.Generate(dbLocation.ToChunkRect(), dataSource, ct);
-                            dbDatabase.SetTile(tileLocation, dbTile, sourceTimestamp);
+                            dbStore.SetTile(tileLocation, dbTile, sourceTimestamp);
                         }
                         finally
                         {
-                            (regionSource as ICache).ReleaseArea(tileLocation.ToBlockRect(dbDatabase.TileSize));
+                            (regionSource as ICache).ReleaseArea(tileLocation.ToBlockRect(dbStore.TileSize));
                         }
                     }
 
-                    var sliceTile = SliceTileGenerator.Generate(tileLocation.ToBlockRect(dbDatabase.TileSize).ToChunkRect(), dbDatabase, _sliceTileGeneratorOptions, ct);
-                    sliceDatabase.SetTile(tileLocation, sliceTile, sourceTimestamp, sliceTileGeneratorOptionsHash);
+                    var sliceTile = SliceTileGenerator.Generate(tileLocation.ToBlockRect(dbStore.TileSize).ToChunkRect(), dbStore, _sliceTileGeneratorOptions, ct);
+                    sliceStore.SetTile(tileLocation, sliceTile, sourceTimestamp, sliceTileGeneratorOptionsHash);
                 }
             }
             finally
             {
-                dbDatabase.ReleaseArea(tileLocation.ToBlockRect(dbDatabase.TileSize));
+                dbStore.ReleaseArea(tileLocation.ToBlockRect(dbStore.TileSize));
             }
         }
     }
