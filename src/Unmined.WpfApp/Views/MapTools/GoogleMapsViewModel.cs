@@ -212,9 +212,9 @@ namespace Unmined.WpfApp.Views.MapTools
                     var options = new SliceTileGeneratorOptions();
                     options.MaxY = ProjectDimension.SliceOptions.MaxY;
                     options.UseUndergroundXRay = ProjectDimension.SliceOptions.UseUndergroundXRay;
-                    options.BlockTypes = new BlockType[4096];
-                    options.NonCoveringBlocks = new bool[4096];
-                    for(int i = 0; i < 4096; i++)
+                    options.BlockTypes = new BlockType[SliceTileGeneratorOptions.BlockCount];
+                    options.NonCoveringBlocks = new bool[SliceTileGeneratorOptions.BlockCount];
+                    for(int i = 0; i < SliceTileGeneratorOptions.BlockCount; i++)
                     {
                         BlockInfo bi = ProjectDimension.BlockInfoDictionary.GetBlockInfo(i, null);
                         options.BlockTypes[i] = bi != null ? bi.BlockType : BlockType.Block;

@@ -274,9 +274,9 @@ namespace Unmined.WpfApp.Views.MapTools
             var tempSliceSourceGeneratorOptions = new SliceTileGeneratorOptions();
             tempSliceSourceGeneratorOptions.MaxY = ProjectDimension.SliceOptions.MaxY;
             tempSliceSourceGeneratorOptions.UseUndergroundXRay = ProjectDimension.SliceOptions.UseUndergroundXRay;
-            tempSliceSourceGeneratorOptions.BlockTypes = new Core.GameRegistry.Blocks.BlockType[4096];
-            tempSliceSourceGeneratorOptions.NonCoveringBlocks = new bool[4096];
-            for (int i = 0; i < 4096; i++)
+            tempSliceSourceGeneratorOptions.BlockTypes = new Core.GameRegistry.Blocks.BlockType[SliceTileGeneratorOptions.BlockCount];
+            tempSliceSourceGeneratorOptions.NonCoveringBlocks = new bool[SliceTileGeneratorOptions.BlockCount];
+            for (int i = 0; i < SliceTileGeneratorOptions.BlockCount; i++)
             {
                 Core.GameRegistry.Blocks.BlockInfo bi = ProjectDimension.BlockInfoDictionary.GetBlockInfo(i, 0);
                 tempSliceSourceGeneratorOptions.BlockTypes[i] = (bi != null) ? bi.BlockType : Core.GameRegistry.Blocks.BlockType.Block;
