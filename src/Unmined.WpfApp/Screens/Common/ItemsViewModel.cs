@@ -113,8 +113,7 @@ namespace Unmined.WpfApp.Screens.Common
 
         public void CreateItem()
         {
-            var action = CreateItemAction;
-            action?.Invoke();
+            CreateItemAction?.Invoke();
         }
 
         public Action CreateItemAction { get; set; }

@@ -133,13 +133,13 @@ namespace Unmined.WpfApp.Screens.Stylesheets
             var bitmap = new WriteableBitmap(256, 256, 96, 96, PixelFormats.Pbgra32, null);
             var min = curveMapping.Min()*255;
             var max = curveMapping.Max()*255;
-            var max2 = Math.Max(Math.Abs(min), Math.Abs(max));
-            if (max2 < 8)
+            var extent = Math.Max(Math.Abs(min), Math.Abs(max));
+            if (extent < 8)
             {
-                max2 = 8;
+                extent = 8;
             }
-            min = min < 0 ? -max2 : 0;
-            max = max2;
+            min = min < 0 ? -extent : 0;
+            max = extent;
             var s = 255/(max - min);
             for (var i = 0; i < 256; i++)
             {
